@@ -1,0 +1,80 @@
+using System;
+using UnityEngine;
+public class AutoPilotManager
+{
+	private const string AUTO_PILOT_ENABLED = "AUTO_PILOT_ENABLED";
+
+	private const string AUTO_PILOT_MGDEFENCE_ENABLED = "AutoPilotMGDefence";
+
+	private static bool _Enabled;
+
+	private static bool? _TemporaryEnabled;
+
+	private static bool _Initialized;
+
+	private static bool _MGDefenceEnabled = true;
+
+	public static Action<bool> OnAutoPilotTemporarilyChanged;
+
+	/// <summary>
+	/// Reads give the temporary override priority over the stored choice. Writes change only the
+	/// stored choice and leave any override in place.
+	/// </summary>
+	public static bool Enabled
+	{
+		get
+		{
+			if (!AutoPilotManager._Initialized)
+			{
+				AutoPilotManager.Initialize();
+			}
+			if (AutoPilotManager._TemporaryEnabled.HasValue)
+			{
+				return AutoPilotManager._TemporaryEnabled.Value;
+			}
+			return AutoPilotManager._Enabled;
+		}
+		set
+		{
+			if (AutoPilotManager._Enabled != value)
+			{
+				// PlayerPrefs is written only when the value actually changes.
+				PlayerPrefs.SetInt("AUTO_PILOT_ENABLED", (!value) ? 0 : 1);
+			}
+			AutoPilotManager._Enabled = value;
+		}
+	}
+
+	public static void Initialize()
+	{
+		if (PlayerPrefs.HasKey("AUTO_PILOT_ENABLED"))
+		{
+			AutoPilotManager._Enabled = (PlayerPrefs.GetInt("AUTO_PILOT_ENABLED") == 1);
+		}
+		else
+		{
+			AutoPilotManager.Enabled = AutoPilotManager._Enabled;
+		}
+		AutoPilotManager._Initialized = true;
+	}
+
+	/// <summary>
+	/// Listeners are told only here. Clearing the override raises no event.
+	/// </summary>
+	public static void EnableTemporarily(bool bEnable)
+	{
+		AutoPilotManager._TemporaryEnabled = new bool?(bEnable);
+		if (AutoPilotManager.OnAutoPilotTemporarilyChanged != null)
+		{
+			AutoPilotManager.OnAutoPilotTemporarilyChanged(bEnable);
+		}
+	}
+
+	/// <summary>
+	/// Enabled falls back to the stored choice.
+	/// </summary>
+	public static void StopTemporaryState()
+	{
+		AutoPilotManager._TemporaryEnabled = null;
+	}
+}
