@@ -104,9 +104,7 @@ public class RocketInstanceData : BaseData
 			// Buff stats are a colon-separated list; only an exact name match applies the buff.
 			string[] stats = data2.stats.Split (':');
 			foreach (string stat in stats) {
-				// This check looks for "upgRange", not a counter name, so a counter value only
-				// gets buffed when the buff lists upgRange.
-				if (string.Compare (stat, "upgRange") == 0) {
+				if (string.Compare (stat, "upgCounter") == 0) {
 					// The buff is a fraction of the pre-boost total, so the buff and the skin
 					// boost add together rather than compounding.
 					buffValue = total * data2.amount;

@@ -1,0 +1,5 @@
+/// <summary>
+/// The older name of StratoUtility, kept for its callers.
+/// </summary>
+public class AlmeliaUtility : StratoUtility {
+}

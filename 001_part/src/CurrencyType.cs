@@ -1,0 +1,7 @@
+/// <summary>
+/// The game's two currencies.
+/// </summary>
+public enum CurrencyType {
+	softCurrency,
+	hardCurrency
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The inner ring of the enemy missile tracker.
+/// </summary>
+public class HUDEnemyTrackerInnerHandler : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The outer ring of the enemy missile tracker.
+/// </summary>
+public class HUDEnemyTrackerOuterHandler : MonoBehaviour {
+}

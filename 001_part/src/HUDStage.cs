@@ -1,0 +1,7 @@
+/// <summary>
+/// What the battle HUD shows.
+/// </summary>
+public enum HUDStage {
+	None,
+	GunDefenceStage
+}

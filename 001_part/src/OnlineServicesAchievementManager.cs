@@ -1,0 +1,6 @@
+/// <summary>
+/// Achievement requests; it has none of its own yet.
+/// </summary>
+public class OnlineServicesAchievementManager
+{
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// The plane's gun.
+/// </summary>
+public class Weapon_Manager_Gun : Weapon_Manager {
+}

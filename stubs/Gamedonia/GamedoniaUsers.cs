@@ -1,0 +1,210 @@
+// Stand-in for the Gamedonia SDK and server: users, credentials, profiles.
+using System;
+using System.Collections.Generic;
+
+public class Credentials
+{
+    public string google_token_id;
+    public string gamecenter_id;
+    /// <summary>Set for users created by a Silent Authenticate (this device's id).</summary>
+    public string device_id;
+}
+
+public class GDUser
+{
+    public Credentials credentials;
+    public Dictionary<string, object> profile = new Dictionary<string, object>();
+}
+
+public class GDUserProfile
+{
+    public string _id;
+    public Dictionary<string, object> profile = new Dictionary<string, object>();
+}
+
+public static class GamedoniaUsers
+{
+    class UserRecord
+    {
+        public GDUserProfile Profile;
+        public List<Credentials> Credentials = new List<Credentials>();
+    }
+
+    public const string DefaultDeviceId = "this-device";
+
+    /// <summary>The id a Silent Authenticate logs in with (settable by a host or test).</summary>
+    public static string DeviceId = DefaultDeviceId;
+
+    static readonly List<UserRecord> _users = new List<UserRecord>();
+    static UserRecord _current;
+
+    /// <summary>The stored profile of the logged-in user (the same object GetMe answers); null before login.</summary>
+    public static GDUserProfile me
+    {
+        get { return _current == null ? null : _current.Profile; }
+    }
+
+    public static void Authenticate(Gamedonia.CredentialsType type, Dictionary<string, object> credentials, Action<bool> callback)
+    {
+        bool ok = false;
+        if (Gamedonia.CheckConnection())
+        {
+            Credentials wanted = new Credentials();
+            if (type == Gamedonia.CredentialsType.Silent)
+                wanted.device_id = DeviceId;
+            else if (type == Gamedonia.CredentialsType.Google)
+                wanted.google_token_id = Value(credentials, "google_token_id");
+            else
+                wanted.gamecenter_id = Value(credentials, "gamecenter_id");
+
+            UserRecord user = Find(wanted);
+            if (user == null && type == Gamedonia.CredentialsType.Silent && !string.IsNullOrEmpty(DeviceId))
+                user = Add(wanted, null);
+            if (user == null)
+                Gamedonia.Fail("Authenticate (" + type + "): no such user.");
+            else
+            {
+                _current = user;
+                ok = true;
+            }
+        }
+        if (callback != null) callback(ok);
+    }
+
+    public static void CreateUser(GDUser user, Action<bool> callback)
+    {
+        bool ok = false;
+        if (Gamedonia.CheckConnection())
+        {
+            if (user == null || user.credentials == null || !HasAny(user.credentials))
+                Gamedonia.Fail("CreateUser: no credentials.");
+            else if (Find(user.credentials) != null)
+                Gamedonia.Fail("CreateUser: a user with these credentials already exists.");
+            else
+            {
+                Add(user.credentials, user.profile);
+                ok = true;
+            }
+        }
+        if (callback != null) callback(ok);
+    }
+
+    public static void LoginUserWithGoogle(string googleTokenId, Action<bool> callback)
+    {
+        bool ok = false;
+        if (Gamedonia.CheckConnection())
+        {
+            UserRecord user = Find(new Credentials { google_token_id = googleTokenId });
+            if (user == null)
+                Gamedonia.Fail("LoginUserWithGoogle: no user with that Google token.");
+            else
+            {
+                _current = user;
+                ok = true;
+            }
+        }
+        if (callback != null) callback(ok);
+    }
+
+    public static void LinkUser(Credentials credentials, Action<bool, GDUserProfile> callback)
+    {
+        bool ok = false;
+        if (Gamedonia.CheckConnection() && LoggedIn("LinkUser"))
+        {
+            UserRecord owner = credentials == null ? null : Find(credentials);
+            if (credentials == null || !HasAny(credentials))
+                Gamedonia.Fail("LinkUser: no credentials.");
+            else if (owner != null && owner != _current)
+                Gamedonia.Fail("LinkUser: these credentials belong to another user.");
+            else
+            {
+                _current.Credentials.Add(Copy(credentials));
+                ok = true;
+            }
+        }
+        if (callback != null) callback(ok, ok ? _current.Profile : null);
+    }
+
+    public static void UpdateUser(Dictionary<string, object> profile, Action<bool> callback, bool overwrite = false)
+    {
+        bool ok = false;
+        if (Gamedonia.CheckConnection() && LoggedIn("UpdateUser"))
+        {
+            if (profile == null)
+                Gamedonia.Fail("UpdateUser: no profile.");
+            else
+            {
+                // Snapshot first: the caller may pass me.profile itself.
+                List<KeyValuePair<string, object>> entries = new List<KeyValuePair<string, object>>(profile);
+                Dictionary<string, object> stored = _current.Profile.profile;
+                if (overwrite) stored.Clear();
+                foreach (KeyValuePair<string, object> entry in entries)
+                    stored[entry.Key] = entry.Value;
+                ok = true;
+            }
+        }
+        if (callback != null) callback(ok);
+    }
+
+    public static void GetMe(Action<bool, GDUserProfile> callback)
+    {
+        bool ok = Gamedonia.CheckConnection() && LoggedIn("GetMe");
+        if (callback != null) callback(ok, ok ? _current.Profile : null);
+    }
+
+    internal static void ResetState()
+    {
+        _users.Clear();
+        _current = null;
+        DeviceId = DefaultDeviceId;
+    }
+
+    static bool LoggedIn(string call)
+    {
+        if (_current == null) Gamedonia.Fail(call + ": nobody is logged in.");
+        return _current != null;
+    }
+
+    static UserRecord Add(Credentials credentials, Dictionary<string, object> profile)
+    {
+        UserRecord user = new UserRecord();
+        user.Profile = new GDUserProfile { _id = Guid.NewGuid().ToString("N") };
+        if (profile != null) user.Profile.profile = new Dictionary<string, object>(profile);
+        user.Credentials.Add(Copy(credentials));
+        _users.Add(user);
+        return user;
+    }
+
+    // The user owning any of the given (non-empty) credentials, or null.
+    static UserRecord Find(Credentials wanted)
+    {
+        foreach (UserRecord user in _users)
+            foreach (Credentials c in user.Credentials)
+                if (Same(wanted.google_token_id, c.google_token_id) || Same(wanted.gamecenter_id, c.gamecenter_id)
+                    || Same(wanted.device_id, c.device_id))
+                    return user;
+        return null;
+    }
+
+    static bool Same(string wanted, string stored)
+    {
+        return !string.IsNullOrEmpty(wanted) && wanted == stored;
+    }
+
+    static bool HasAny(Credentials c)
+    {
+        return !string.IsNullOrEmpty(c.google_token_id) || !string.IsNullOrEmpty(c.gamecenter_id)
+            || !string.IsNullOrEmpty(c.device_id);
+    }
+
+    static Credentials Copy(Credentials c)
+    {
+        return new Credentials { google_token_id = c.google_token_id, gamecenter_id = c.gamecenter_id, device_id = c.device_id };
+    }
+
+    static string Value(Dictionary<string, object> d, string key)
+    {
+        object v;
+        return d != null && d.TryGetValue(key, out v) && v != null ? v.ToString() : null;
+    }
+}
