@@ -113,7 +113,10 @@ namespace DG.Tweening
             if (_runner == null)
             {
                 _tweens.Clear();
-                _runner = new GameObject("[DOTween]").AddComponent<TweenRunner>();
+                GameObject go = new GameObject("[DOTween]");
+                go.hideFlags = HideFlags.HideAndDontSave;
+                DontDestroyOnLoad(go);
+                _runner = go.AddComponent<TweenRunner>();
             }
             _tweens.Add(tween);
         }
@@ -140,7 +143,15 @@ namespace DG.Tweening
                 {
                     _tweens.Remove(tween);
                     tween.IsComplete = true;
-                    tween.Complete();
+                    try
+                    {
+                        tween.Complete();
+                    }
+                    catch (Exception e)
+                    {
+                        // Logged like a throwing Update, without holding up the other tweens.
+                        Debug.LogError("DOTween OnComplete threw " + e);
+                    }
                 }
             }
         }

@@ -2,26 +2,22 @@
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine.Audio
-{
+namespace UnityEngine.Audio {
     public class AudioMixerGroup : Object { }
 }
 
-namespace UnityEngine
-{
+namespace UnityEngine {
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
     public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 
-    public sealed class AudioListener : Behaviour
-    {
+    public sealed class AudioListener : Behaviour {
         /// <summary>Holds every AudioSource whose ignoreListenerPause is false.</summary>
         public static bool pause { get; set; }
     }
 
     /// <summary>Only records state: Play/Stop set isPlaying, PlayOneShot appends to oneShotClips.</summary>
-    public class AudioSource : Behaviour
-    {
+    public class AudioSource : Behaviour {
         [NonSerialized] private bool playing;
 
         /// <summary>Stand-in only: every clip passed to PlayOneShot, oldest first.</summary>
@@ -56,8 +52,7 @@ namespace UnityEngine
         public void Play() { playing = true; }
         public void Stop() { playing = false; }
 
-        public void PlayOneShot(AudioClip clip)
-        {
+        public void PlayOneShot(AudioClip clip) {
             if ((object)clip == null)
                 Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
             else

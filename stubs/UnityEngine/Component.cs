@@ -4,30 +4,25 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
-{
-    public class Component : Object
-    {
+namespace UnityEngine {
+    public class Component : Object {
         [NonSerialized] private GameObject owner;
 
-        public GameObject gameObject
-        {
+        public GameObject gameObject {
             get { return owner; }
             internal set { owner = value; }
         }
 
         public Transform transform => (object)owner != null ? owner.transform : null;
 
-        public string tag
-        {
+        public string tag {
             get { return owner.tag; }
             set { owner.tag = value; }
         }
 
         internal override string GetName() => (object)owner != null ? owner.name : base.GetName();
 
-        internal override void SetName(string value)
-        {
+        internal override void SetName(string value) {
             if ((object)owner != null)
                 owner.name = value;
             else
@@ -38,8 +33,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
-        internal void DestroyComponent()
-        {
+        internal void DestroyComponent() {
             if (destroyed || destroying)
                 return;
             destroying = true;
@@ -51,8 +45,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
+    public class Behaviour : Component {
         public bool enabled { get; set; } = true;
 
         public bool isActiveAndEnabled => !destroyed && enabled && (object)gameObject != null && gameObject.activeInHierarchy;
@@ -62,16 +55,14 @@ namespace UnityEngine
     /// Awake, Start, Update, LateUpdate, OnGUI and OnDestroy are found by name on the type and its
     /// bases (private ones too) and called by GameObject and Host.Tick.
     /// </summary>
-    public class MonoBehaviour : Behaviour
-    {
+    public class MonoBehaviour : Behaviour {
         [NonSerialized] internal bool awakened;
         [NonSerialized] internal bool started;
 
         /// <summary>Runs the routine at once up to its first yield; Host.Tick resumes it.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 
-        internal void CallAwake()
-        {
+        internal void CallAwake() {
             if (awakened)
                 return;
             awakened = true;
@@ -79,15 +70,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds
-    {
+    public sealed class WaitForSeconds {
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine
-    {
+    public sealed class Coroutine {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
         internal int yieldFrame;
@@ -98,8 +87,7 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    internal static class Messages
-    {
+    internal static class Messages {
         internal const int Awake = 0, Start = 1, Update = 2, LateUpdate = 3, OnGUI = 4, OnDestroy = 5;
         private static readonly string[] names = { "Awake", "Start", "Update", "LateUpdate", "OnGUI", "OnDestroy" };
         private static readonly Dictionary<Type, MethodInfo[]> cache = new Dictionary<Type, MethodInfo[]>();
@@ -108,25 +96,21 @@ namespace UnityEngine
         internal static bool quiet;
 
         /// <summary>Calls the message if the type has it; an exception is logged and the caller goes on, as in Unity.</summary>
-        internal static void Send(MonoBehaviour target, int message)
-        {
+        internal static void Send(MonoBehaviour target, int message) {
             MethodInfo method = Find(target.GetType())[message];
             if (method == null)
                 return;
-            try
-            {
+            try {
                 if (method.Invoke(target, null) is IEnumerator routine && message == Start)
                     target.StartCoroutine(routine);
             }
-            catch (TargetInvocationException e)
-            {
+            catch (TargetInvocationException e) {
                 if (!quiet)
                     Debug.LogError(target.GetType().Name + "." + names[message] + " threw " + e.InnerException);
             }
         }
 
-        private static MethodInfo[] Find(Type type)
-        {
+        private static MethodInfo[] Find(Type type) {
             MethodInfo[] methods;
             if (cache.TryGetValue(type, out methods))
                 return methods;

@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
-{
-    public sealed class GameObject : Object
-    {
+namespace UnityEngine {
+    public sealed class GameObject : Object {
         /// <summary>Every GameObject in the scene, in creation order (prefab templates are not here).</summary>
         internal static readonly List<GameObject> scene = new List<GameObject>();
 
@@ -18,13 +16,10 @@ namespace UnityEngine
         public GameObject(string name) : this(name, true) { }
 
         /// <summary>inScene false builds a template (a loaded prefab): never updated, found or awakened.</summary>
-        internal GameObject(string name, bool inScene)
-        {
+        internal GameObject(string name, bool inScene) {
             this.name = name;
             this.inScene = inScene;
-            Transform t = new Transform();
-            t.gameObject = this;
-            components.Add(t);
+            components.Add(new Transform { gameObject = this });
             if (inScene)
                 scene.Add(this);
         }
@@ -33,17 +28,14 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
 
-        public bool activeInHierarchy
-        {
-            get
-            {
+        public bool activeInHierarchy {
+            get {
                 Transform parent = transform.parentTransform;
                 return inScene && !destroyed && active && ((object)parent == null || parent.gameObject.activeInHierarchy);
             }
         }
 
-        public void SetActive(bool value)
-        {
+        public void SetActive(bool value) {
             if (active == value || destroyed)
                 return;
             bool wasActive = activeInHierarchy;
@@ -53,8 +45,7 @@ namespace UnityEngine
         }
 
         /// <summary>Awake for every component not yet awakened, self first then active children.</summary>
-        internal void Activate()
-        {
+        internal void Activate() {
             foreach (Component c in components.ToArray())
                 if (activeInHierarchy && c is MonoBehaviour mb && !mb.destroyed)
                     mb.CallAwake();
@@ -65,8 +56,8 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type componentType)
-        {
+        /// <summary>Awake runs at once when this object is active in hierarchy.</summary>
+        public Component AddComponent(Type componentType) {
             if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
                 throw new ArgumentException("AddComponent needs a concrete Component type, not " + componentType);
             if (typeof(Transform).IsAssignableFrom(componentType))
@@ -80,8 +71,7 @@ namespace UnityEngine
         }
 
         // A RectTransform takes the place of the plain Transform, keeping parent, children and position.
-        private Transform ReplaceTransform(Type type)
-        {
+        private Transform ReplaceTransform(Type type) {
             Transform old = transform;
             if (old.GetType() == type)
                 return old;
@@ -93,52 +83,36 @@ namespace UnityEngine
             if ((object)t.parentTransform != null)
                 t.parentTransform.children[t.parentTransform.children.FindIndex(x => ReferenceEquals(x, old))] = t;
             t.children.AddRange(old.children);
-            foreach (Transform child in t.children)
-                child.parentTransform = t;
+            t.children.ForEach(child => child.parentTransform = t);
             components[0] = t;
             old.destroyed = true;
             return t;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (Component c in components)
-                if (c is T t)
-                    return t;
-            return default(T);
+        public T GetComponent<T>() {
+            T[] found = GetComponents<T>();
+            return found.Length > 0 ? found[0] : default(T);
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            Collect(this, found, false);
-            return found.ToArray();
-        }
+        public T[] GetComponents<T>() => Collect(this, new List<T>(), false).ToArray();
 
         /// <summary>Self first, then children depth-first; inactive children (and below) are skipped.</summary>
-        public T[] GetComponentsInChildren<T>()
-        {
-            List<T> found = new List<T>();
-            Collect(this, found, true);
-            return found.ToArray();
-        }
+        public T[] GetComponentsInChildren<T>() => Collect(this, new List<T>(), true).ToArray();
 
-        private static void Collect<T>(GameObject go, List<T> found, bool children)
-        {
+        private static List<T> Collect<T>(GameObject go, List<T> found, bool children) {
             foreach (Component c in go.components)
                 if (c is T t)
                     found.Add(t);
-            if (children)
-                foreach (Transform child in go.transform.children)
-                    if (child.gameObject.activeSelf)
-                        Collect(child.gameObject, found, true);
+            foreach (Transform child in go.transform.children)
+                if (children && child.gameObject.activeSelf)
+                    Collect(child.gameObject, found, true);
+            return found;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => scene.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
         public static GameObject FindWithTag(string tag) => scene.Find(go => go.tag == tag && go.activeInHierarchy);
 
-        internal void DestroyTree()
-        {
+        internal void DestroyTree() {
             if (destroyed || destroying)
                 return;
             destroying = true;
@@ -147,29 +121,30 @@ namespace UnityEngine
                     c.DestroyComponent();
             foreach (Transform child in transform.children.ToArray())
                 child.gameObject.DestroyTree();
-            Transform t = transform;
-            if ((object)t.parentTransform != null)
-                RemoveRef(t.parentTransform.children, t);
-            t.parentTransform = null;
+            if ((object)transform.parentTransform != null)
+                RemoveRef(transform.parentTransform.children, transform);
+            transform.parentTransform = null;
             RemoveRef(scene, this);
-            t.destroyed = destroyed = true;
+            transform.destroyed = destroyed = true;
         }
 
         /// <summary>
-        /// Builds an inactive copy of source and its children (scene objects), filling map with
-        /// original to copy for every GameObject and component, then copies component fields.
+        /// Builds an inactive copy of source and its children in the scene, mapping each original
+        /// GameObject and component to its copy, then copies component fields: a shallow copy of
+        /// every instance field but readonly and [NonSerialized] ones, with references to objects
+        /// inside the copied hierarchy pointed at their copies (as Unity does).
         /// </summary>
-        internal static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
-        {
+        internal static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map) {
             GameObject root = BuildCopy(source, null, map);
             foreach (KeyValuePair<Object, Object> pair in map)
-                if (pair.Key is Component)
-                    CopyFields(pair.Key, pair.Value, map);
+                for (Type t = pair.Key.GetType(); pair.Key is Component && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false))
+                            f.SetValue(pair.Value, f.GetValue(pair.Key) is Object o && map.TryGetValue(o, out Object copy) ? copy : f.GetValue(pair.Key));
             return root;
         }
 
-        private static GameObject BuildCopy(GameObject source, Transform parent, Dictionary<Object, Object> map)
-        {
+        private static GameObject BuildCopy(GameObject source, Transform parent, Dictionary<Object, Object> map) {
             GameObject go = new GameObject(source.name);
             go.tag = source.tag;
             go.hideFlags = source.hideFlags;
@@ -182,25 +157,6 @@ namespace UnityEngine
             foreach (Transform child in source.transform.children)
                 BuildCopy(child.gameObject, go.transform, map);
             return go;
-        }
-
-        // Shallow copy of every instance field except readonly and [NonSerialized] ones; references
-        // to objects inside the cloned hierarchy are pointed at their copies, as Unity does.
-        private static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
-        {
-            for (Type t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
-                        continue;
-                    object value = f.GetValue(from);
-                    Object mapped;
-                    if (value is Object o && map.TryGetValue(o, out mapped))
-                        value = mapped;
-                    f.SetValue(to, value);
-                }
-            }
         }
     }
 }

@@ -1,10 +1,8 @@
 // Stand-in for UnityEngine (Unity engine): Mathf and Random.
 using System;
 
-namespace UnityEngine
-{
-    public static class Mathf
-    {
+namespace UnityEngine {
+    public static class Mathf {
         public const float Epsilon = float.Epsilon;
 
         public static float Min(float a, float b) => a < b ? a : b;
@@ -27,8 +25,7 @@ namespace UnityEngine
     }
 
     /// <summary>Unseeded at start; call InitState(seed) for a reproducible sequence.</summary>
-    public static class Random
-    {
+    public static class Random {
         private static System.Random generator = new System.Random();
 
         public static void InitState(int seed) { generator = new System.Random(seed); }

@@ -2,11 +2,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
     [Flags]
-    public enum HideFlags
-    {
+    public enum HideFlags {
         None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
         DontSaveInBuild = 16, DontUnloadUnusedAsset = 32,
         DontSave = DontSaveInEditor | DontSaveInBuild | DontUnloadUnusedAsset,
@@ -14,17 +12,14 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
+    public sealed class SerializeField : Attribute { }
 
     /// <summary>
     /// Base of everything the engine owns. A destroyed object compares equal to null and is false
     /// as a bool, as in Unity. Fields marked [NonSerialized] are the stand-in's own state and are
     /// not copied by Instantiate.
     /// </summary>
-    public class Object
-    {
+    public class Object {
         [NonSerialized] private string objectName;
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool destroying;
@@ -32,8 +27,7 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public string name
-        {
+        public string name {
             get { return GetName(); }
             set { SetName(value); }
         }
@@ -45,16 +39,14 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static bool operator ==(Object a, Object b)
-        {
+        public static bool operator ==(Object a, Object b) {
             bool aNull = IsNull(a), bNull = IsNull(b);
             return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override bool Equals(object other)
-        {
+        public override bool Equals(object other) {
             Object o = other as Object;
             return ((object)o != null || other == null) && this == o;
         }
@@ -67,8 +59,7 @@ namespace UnityEngine
         /// was awakened) and leaves its GameObject; a GameObject takes its components and children
         /// with it and leaves the scene.
         /// </summary>
-        public static void Destroy(Object obj)
-        {
+        public static void Destroy(Object obj) {
             if (IsNull(obj))
                 return;
             if (obj is GameObject go)
@@ -81,8 +72,7 @@ namespace UnityEngine
                 obj.destroyed = true;
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
+        public static void DontDestroyOnLoad(Object target) {
             if (!IsNull(target))
                 target.dontDestroyOnLoad = true;
         }
@@ -92,14 +82,12 @@ namespace UnityEngine
         /// active, named "name(Clone)"; its components get Awake. Any other object is copied
         /// member by member.
         /// </summary>
-        public static Object Instantiate(Object original)
-        {
+        public static Object Instantiate(Object original) {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
             Component component = original as Component;
             GameObject source = (object)component != null ? component.gameObject : original as GameObject;
-            if ((object)source == null)
-            {
+            if ((object)source == null) {
                 Object copy = (Object)original.MemberwiseClone();
                 copy.dontDestroyOnLoad = false;
                 copy.name = original.name + "(Clone)";
@@ -114,11 +102,9 @@ namespace UnityEngine
         }
 
         /// <summary>Components (or GameObjects) of type T on active-in-hierarchy scene objects.</summary>
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
+        public static T[] FindObjectsOfType<T>() where T : Object {
             List<T> found = new List<T>();
-            foreach (GameObject go in GameObject.scene.ToArray())
-            {
+            foreach (GameObject go in GameObject.scene.ToArray()) {
                 if (!go.activeInHierarchy)
                     continue;
                 if (go is T asT)
@@ -130,8 +116,7 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        internal static void RemoveRef<T>(List<T> list, T item) where T : class
-        {
+        internal static void RemoveRef<T>(List<T> list, T item) where T : class {
             int index = list.FindIndex(x => ReferenceEquals(x, item));
             if (index >= 0)
                 list.RemoveAt(index);

@@ -5,17 +5,12 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 
-namespace UnityEngine
-{
-    public class ScriptableObject : Object
-    {
-    }
+namespace UnityEngine {
+    public class ScriptableObject : Object { }
 
-    public class TextAsset : Object
-    {
+    public class TextAsset : Object {
         private readonly byte[] data;
 
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] data) { this.data = data; }
 
         public string text => new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd();
@@ -32,13 +27,11 @@ namespace UnityEngine
     /// '/'; the first file of that name (ordinal order) whose asset is of the asked type is
     /// returned, else null. Nothing is cached: each call reads the file and makes a new object.
     /// </summary>
-    public static class Resources
-    {
+    public static class Resources {
         public static Object Load(string path) => LoadAs(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => LoadAs(path, typeof(T)) as T;
 
-        private static Object LoadAs(string path, Type type)
-        {
+        private static Object LoadAs(string path, Type type) {
             if (string.IsNullOrEmpty(path))
                 return null;
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
@@ -47,8 +40,7 @@ namespace UnityEngine
                 return null;
             string[] files = Directory.GetFiles(folder);
             Array.Sort(files, StringComparer.Ordinal);
-            foreach (string file in files)
-            {
+            foreach (string file in files) {
                 Object asset = Path.GetFileNameWithoutExtension(file) == name ? Read(file, name, type) : null;
                 if ((object)asset != null && type.IsInstanceOfType(asset))
                     return asset;
@@ -56,11 +48,9 @@ namespace UnityEngine
             return null;
         }
 
-        private static Object Read(string file, string name, Type type)
-        {
+        private static Object Read(string file, string name, Type type) {
             Object asset;
-            switch (Path.GetExtension(file).ToLowerInvariant())
-            {
+            switch (Path.GetExtension(file).ToLowerInvariant()) {
                 case ".txt": case ".csv": case ".json": case ".bytes": case ".xml":
                     asset = new TextAsset(File.ReadAllBytes(file));
                     break;
@@ -83,17 +73,14 @@ namespace UnityEngine
 
         // Lines "member: value"; an optional first line "type: TypeName" names the class, else the
         // asked type is used. Fields (private too) or settable properties are set by name.
-        private static Object ReadAsset(string file, string name, Type type)
-        {
+        private static Object ReadAsset(string file, string name, Type type) {
             List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
-            foreach (string line in Lines(file))
-            {
+            foreach (string line in Lines(file)) {
                 int colon = line.IndexOf(':');
                 if (colon > 0)
                     entries.Add(new KeyValuePair<string, string>(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim()));
             }
-            if (entries.Count > 0 && entries[0].Key == "type")
-            {
+            if (entries.Count > 0 && entries[0].Key == "type") {
                 type = FindType(entries[0].Value);
                 entries.RemoveAt(0);
             }
@@ -101,25 +88,16 @@ namespace UnityEngine
                 return null;
             Object asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;
-            foreach (KeyValuePair<string, string> entry in entries)
-            {
-                try
-                {
-                    SetMember(asset, entry.Key, entry.Value);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogWarning("Resources: " + file + ": cannot set '" + entry.Key + "': " + e.Message);
-                }
+            foreach (KeyValuePair<string, string> entry in entries) {
+                try { SetMember(asset, entry.Key, entry.Value); }
+                catch (Exception e) { Debug.LogWarning("Resources: " + file + ": cannot set '" + entry.Key + "': " + e.Message); }
             }
             return asset;
         }
 
-        private static void SetMember(object target, string member, string value)
-        {
+        private static void SetMember(object target, string member, string value) {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
+            for (Type t = target.GetType(); t != null; t = t.BaseType) {
                 FieldInfo field = t.GetField(member, flags);
                 PropertyInfo property = field == null ? t.GetProperty(member, flags) : null;
                 if (field != null)
@@ -135,14 +113,11 @@ namespace UnityEngine
 
         // One component type name a line; the GameObject is a template kept out of the scene, to be
         // cloned into it with Object.Instantiate.
-        private static Object ReadPrefab(string file, string name)
-        {
+        private static Object ReadPrefab(string file, string name) {
             GameObject prefab = new GameObject(name, false);
-            foreach (string line in Lines(file))
-            {
+            foreach (string line in Lines(file)) {
                 Type componentType = FindType(line);
-                if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-                {
+                if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract) {
                     Debug.LogWarning("Resources: " + file + ": unknown component type '" + line + "'.");
                     return null;
                 }
@@ -151,8 +126,7 @@ namespace UnityEngine
             return prefab;
         }
 
-        private static IEnumerable<string> Lines(string file)
-        {
+        private static IEnumerable<string> Lines(string file) {
             foreach (string raw in File.ReadAllLines(file))
                 if (raw.Trim().Length > 0 && !raw.Trim().StartsWith("#"))
                     yield return raw.Trim();
@@ -161,13 +135,11 @@ namespace UnityEngine
         private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
         /// <summary>A full name match in any loaded assembly, else the first simple name match.</summary>
-        internal static Type FindType(string typeName)
-        {
+        internal static Type FindType(string typeName) {
             Type found, byName = null;
             if (types.TryGetValue(typeName, out found))
                 return found;
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
                 if ((found = assembly.GetType(typeName)) != null)
                     return types[typeName] = found;
                 if (byName != null)

@@ -2,11 +2,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
     /// <summary>The simulated clock, advanced only by Host.Tick; the three times move together.</summary>
-    public static class Time
-    {
+    public static class Time {
         internal static double clock;
 
         public static float deltaTime { get; internal set; }
@@ -15,24 +13,20 @@ namespace UnityEngine
         public static float realtimeSinceStartup => (float)clock;
     }
 
-    public static class Screen
-    {
+    public static class Screen {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
     }
 
-    public static class GUI
-    {
+    public static class GUI {
         public static Color color { get; set; } = Color.white;
     }
 
-    public enum RuntimePlatform
-    {
+    public enum RuntimePlatform {
         OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor
     }
 
-    public enum SystemLanguage
-    {
+    public enum SystemLanguage {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch,
         English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic,
         Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese,
@@ -40,20 +34,17 @@ namespace UnityEngine
         Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
 
-    public static class Application
-    {
+    public static class Application {
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
     }
 
-    public static class SystemInfo
-    {
+    public static class SystemInfo {
         public static string deviceModel { get; set; } = "PC";
     }
 
     /// <summary>Log and LogWarning go to Console.Out, errors to Console.Error, each with a prefix.</summary>
-    public static class Debug
-    {
+    public static class Debug {
         public static void Log(object message) => Console.Out.WriteLine("[Log] " + (message ?? "Null"));
         public static void LogWarning(object message) => Console.Out.WriteLine("[Warning] " + (message ?? "Null"));
         public static void LogError(object message) => Console.Error.WriteLine("[Error] " + (message ?? "Null"));
@@ -61,8 +52,7 @@ namespace UnityEngine
     }
 
     /// <summary>In memory only; a value read with the wrong getter gives the default, as in Unity.</summary>
-    public static class PlayerPrefs
-    {
+    public static class PlayerPrefs {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static bool HasKey(string key) => values.ContainsKey(key);

@@ -3,25 +3,21 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
     /// <summary>Translation only: position = parent.position + localPosition; rotation is just stored.</summary>
-    public class Transform : Component, IEnumerable
-    {
+    public class Transform : Component, IEnumerable {
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
 
-        public Vector3 position
-        {
+        public Vector3 position {
             get { return (object)parentTransform != null ? parentTransform.position + localPosition : localPosition; }
             set { localPosition = (object)parentTransform != null ? value - parentTransform.position : value; }
         }
 
-        public Transform parent
-        {
+        public Transform parent {
             get { return parentTransform; }
             set { SetParent(value, true); }
         }
@@ -29,16 +25,13 @@ namespace UnityEngine
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         /// <summary>Parenting under an active object awakens what becomes active in hierarchy.</summary>
-        public void SetParent(Transform parent, bool worldPositionStays)
-        {
+        public void SetParent(Transform parent, bool worldPositionStays) {
             if (IsNull(parent))
                 parent = null;
             if (destroyed || ReferenceEquals(parent, parentTransform))
                 return;
-            for (Transform p = parent; (object)p != null; p = p.parentTransform)
-            {
-                if (ReferenceEquals(p, this))
-                {
+            for (Transform p = parent; (object)p != null; p = p.parentTransform) {
+                if (ReferenceEquals(p, this)) {
                     Debug.LogError("Cannot make '" + name + "' a child of its own descendant.");
                     return;
                 }
@@ -61,21 +54,16 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
-    public class RectTransform : Transform
-    {
+    public class RectTransform : Transform {
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
     }
 
-    public class Camera : Behaviour
-    {
+    public class Camera : Behaviour {
         /// <summary>The enabled Camera on the first active GameObject tagged "MainCamera", else null.</summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (GameObject go in GameObject.scene)
-                {
+        public static Camera main {
+            get {
+                foreach (GameObject go in GameObject.scene) {
                     Camera camera = go.tag == "MainCamera" && go.activeInHierarchy ? go.GetComponent<Camera>() : null;
                     if ((object)camera != null && camera.enabled)
                         return camera;
@@ -88,16 +76,14 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
     }
 
-    public class ParticleSystem : Component
-    {
+    public class ParticleSystem : Component {
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
 
-    public class TrailRenderer : Component
-    {
+    public class TrailRenderer : Component {
         public bool enabled { get; set; } = true;
     }
 }

@@ -2,10 +2,8 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
-    public struct Vector2
-    {
+namespace UnityEngine {
+    public struct Vector2 {
         public float x;
         public float y;
 
@@ -25,8 +23,7 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
-    public struct Vector3
-    {
+    public struct Vector3 {
         public float x;
         public float y;
         public float z;
@@ -59,8 +56,7 @@ namespace UnityEngine
     }
 
     /// <summary>Stored only; no rotation math beyond Slerp.</summary>
-    public struct Quaternion
-    {
+    public struct Quaternion {
         public float x;
         public float y;
         public float z;
@@ -71,8 +67,7 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
         /// <summary>Normalised lerp along the shorter arc; t is clamped to 0..1.</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
             t = Mathf.Clamp01(t);
             float s = Dot(a, b) < 0f ? -1f : 1f;
             Quaternion q = new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t);
@@ -91,8 +86,7 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
-    public struct Color
-    {
+    public struct Color {
         public float r;
         public float g;
         public float b;
@@ -109,8 +103,7 @@ namespace UnityEngine
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         /// <summary>Approximate, like the vectors.</summary>
-        public static bool operator ==(Color x, Color y)
-        {
+        public static bool operator ==(Color x, Color y) {
             float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
             return dr * dr + dg * dg + db * db + da * da < 1e-10f;
         }
