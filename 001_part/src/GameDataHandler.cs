@@ -10,42 +10,39 @@ using UnityEngine;
 public class GameDataHandler {
     public PlayerProfileData PlayerProfile { get; private set; }
 
-    public Dictionary<string, MissionsData> Missions = new Dictionary<string, MissionsData>();
-    public Dictionary<string, RocketArchetypeData> RocketArchetypes = new Dictionary<string, RocketArchetypeData>();
+    public Dictionary<string, MissionsData> Missions;
+    public Dictionary<string, RocketArchetypeData> RocketArchetypes;
     public List<UpgradeData> missileUpgrades = new List<UpgradeData>();
-    public Dictionary<string, StoryConfig> storyConfigTable = new Dictionary<string, StoryConfig>();
-    public Dictionary<string, DeepLinkConfig> deepLinkTable = new Dictionary<string, DeepLinkConfig>();
+    public Dictionary<string, StoryConfig> storyConfigTable;
+    public Dictionary<string, DeepLinkConfig> deepLinkTable;
     public List<PlayerLevelData> PlayerLevels = new List<PlayerLevelData>();
     public GlobalVariablesData globalVariables;
 
     public event Action ProfileUpdated;
 
     public GameDataHandler() {
-        foreach (Dictionary<string, object> row in LoadRows("Missions")) {
-            MissionsData mission = OnlineServicesManager.DictionaryToObject<MissionsData>(row);
-            Missions[mission.uniqueID] = mission;
-        }
-        foreach (Dictionary<string, object> row in LoadRows("RocketArchetypes")) {
-            RocketArchetypeData archetype = OnlineServicesManager.DictionaryToObject<RocketArchetypeData>(row);
-            RocketArchetypes[archetype.uniqueID] = archetype;
-        }
+        Missions = LoadTable<MissionsData>("Missions", (MissionsData m) => m.uniqueID);
+        RocketArchetypes = LoadTable<RocketArchetypeData>("RocketArchetypes", (RocketArchetypeData r) => r.uniqueID);
         foreach (Dictionary<string, object> row in LoadRows("MissileUpgrades")) {
             UpgradeData upgrade = OnlineServicesManager.DictionaryToObject<UpgradeData>(row);
             upgrade.increase = Array.ConvertAll(row["increase"].ToString().Split(':'), (string s) => float.Parse(s, CultureInfo.InvariantCulture));
             missileUpgrades.Add(upgrade);
         }
-        foreach (Dictionary<string, object> row in LoadRows("StoryConfig")) {
-            StoryConfig story = OnlineServicesManager.DictionaryToObject<StoryConfig>(row);
-            storyConfigTable[story.storyId] = story;
-        }
-        foreach (Dictionary<string, object> row in LoadRows("DeepLinks")) {
-            DeepLinkConfig link = OnlineServicesManager.DictionaryToObject<DeepLinkConfig>(row);
-            deepLinkTable[link.id] = link;
-        }
+        storyConfigTable = LoadTable<StoryConfig>("StoryConfig", (StoryConfig s) => s.storyId);
+        deepLinkTable = LoadTable<DeepLinkConfig>("DeepLinks", (DeepLinkConfig d) => d.id);
         foreach (Dictionary<string, object> row in LoadRows("PlayerLevels")) {
             PlayerLevels.Add(OnlineServicesManager.DictionaryToObject<PlayerLevelData>(row));
         }
         globalVariables = OnlineServicesManager.DictionaryToObject<GlobalVariablesData>(LoadRows("GlobalVariables")[0]);
+    }
+
+    private static Dictionary<string, T> LoadTable<T>(string tableName, Func<T, string> key) where T : new() {
+        Dictionary<string, T> table = new Dictionary<string, T>();
+        foreach (Dictionary<string, object> row in LoadRows(tableName)) {
+            T entry = OnlineServicesManager.DictionaryToObject<T>(row);
+            table[key(entry)] = entry;
+        }
+        return table;
     }
 
     private static List<Dictionary<string, object>> LoadRows(string tableName) {
