@@ -568,8 +568,9 @@ public class AnalyticsManager : MonoBehaviour
 
             // The local price is scaled by the currency's multiplier and then truncated toward
             // zero by the int cast. For example, a multiplier of 100 and a price of 2.50 give 250.
-            double dRealCashInCents = System.Convert.ToDouble(InAppPurchaseHelper.GetCurrencyMultiplier(strCurrencyCode))
-                * System.Convert.ToDouble(localizedPrice);
+            // Decimal keeps the price exact: in double, 19.99 would give 1998.
+            decimal dRealCashInCents = System.Convert.ToDecimal(InAppPurchaseHelper.GetCurrencyMultiplier(strCurrencyCode))
+                * localizedPrice;
             int iRealCashInCents = (int)dRealCashInCents;
 
             gameEvent = AddUserInfoParams(gameEvent);
