@@ -19,11 +19,6 @@ public static class EasyTouch
         if (handlers != null) handlers(gesture);
     }
 
-    public static int TouchStartSubscriberCount
-    {
-        get { return On_TouchStart == null ? 0 : On_TouchStart.GetInvocationList().Length; }
-    }
-
     /// <summary>Removes every subscriber.</summary>
     public static void Reset()
     {

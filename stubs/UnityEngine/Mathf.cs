@@ -6,15 +6,11 @@ namespace UnityEngine {
         public const float Epsilon = float.Epsilon;
 
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int value) => Math.Abs(value);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         /// <summary>t is clamped to 0..1.</summary>
@@ -24,11 +20,9 @@ namespace UnityEngine {
         public static int RoundToInt(float f) => (int)Math.Round((double)f);
     }
 
-    /// <summary>Unseeded at start; call InitState(seed) for a reproducible sequence.</summary>
+    /// <summary>Unseeded.</summary>
     public static class Random {
         private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed) { generator = new System.Random(seed); }
 
         /// <summary>A float in [0, 1).</summary>
         public static float value => (float)generator.NextDouble();

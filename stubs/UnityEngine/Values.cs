@@ -34,8 +34,6 @@ namespace UnityEngine {
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-
         /// <summary>t is clamped to 0..1.</summary>
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 
@@ -99,8 +97,6 @@ namespace UnityEngine {
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color blue => new Color(0f, 0f, 1f, 1f);
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         /// <summary>Approximate, like the vectors.</summary>
         public static bool operator ==(Color x, Color y) {
