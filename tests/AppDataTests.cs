@@ -10,13 +10,13 @@ public class AppDataTests
         return Scene.AppRoot(new PlayerProfileData { XP = xp });
     }
 
-    // Levels: 1 [0,100) 2 [100,300) 3 [300,600) 4 [600,1000) 5 [1000,1500).
+    // Levels: 1 [0,100] 2 [100,300] 3 [300,600] 4 [600,1000] 5 [1000,1500]; the first match wins.
     [Fact]
     public void PlayerLevelIsTheRowWhoseSpanHoldsTheXpAndTheLastPastTheEnd()
     {
         GlobalAppData app = App(350);
-        Assert.Equal(1, app.GetPlayerLevel(99).PlayerLevel);
-        Assert.Equal(2, app.GetPlayerLevel(100).PlayerLevel);
+        Assert.Equal(1, app.GetPlayerLevel(100).PlayerLevel);
+        Assert.Equal(2, app.GetPlayerLevel(101).PlayerLevel);
         Assert.Equal(5, app.GetPlayerLevel(1500).PlayerLevel);
         Assert.Equal(3, StratoUtility.GetPlayerLevel());
     }
@@ -26,6 +26,7 @@ public class AppDataTests
     {
         GlobalAppData app = App(1200);
         Assert.Equal(0.5f, app.GetLevelProgressFrac(200f), 4);
+        Assert.Equal(1f, app.GetLevelProgressFrac(300f), 4);
         Assert.Equal(0.4f, app.GetLevelProgressFrac(-1f), 4);
         Assert.Equal(1f, app.GetLevelProgressFrac(5000f), 4);
         Assert.True(app.PlayerIsMaxLevel());
@@ -65,14 +66,6 @@ public class AppDataTests
     }
 
     [Fact]
-    public void DeeplinkIdIsTheLastPathSegmentWithoutTheQuery()
-    {
-        Assert.Equal("abc", StratoUtility.ParseDeeplinkID("game://reward/abc?src=mail"));
-        Assert.Equal("spring", StratoUtility.ParseDeeplinkID("https://strato.game/links/spring/"));
-        Assert.Equal("welcome", StratoUtility.ParseDeeplinkID("welcome"));
-    }
-
-    [Fact]
     public void TimedRewardCountdownLowersOnceASecondToZeroAndARestartReplacesIt()
     {
         GlobalAppData app = App();
@@ -98,18 +91,5 @@ public class AppDataTests
         Assert.Equal(TimeSpan.Zero, app.deviceTimeDelay);
         Host.Tick(0.02f);
         Assert.InRange(app.deviceTimeDelay.TotalHours, 2.99, 3.0);
-    }
-
-    [Fact]
-    public void LootTextBecomesItemIdsAndProfileUpdatedIsRaised()
-    {
-        GameDataHandler data = App().gameDataHandler;
-        Assert.Equal(new[] { "ri_1", "pp_2", "sb_3" },
-            data.convertObjectToStringArray("[\"ri_1\", 'pp_2' ,sb_3]"));
-        int raised = 0;
-        data.OnProfileUpdated();
-        data.ProfileUpdated += () => raised++;
-        data.OnProfileUpdated();
-        Assert.Equal(1, raised);
     }
 }

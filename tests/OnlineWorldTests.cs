@@ -153,8 +153,8 @@ public class OnlineWorldTests
         };
         var byLang = new Dictionary<string, object> {
             { "de", L(Scene.Row("eventId", 5, "groupId", "g1", "rewards", "3:SC:100|10:HC:5",
-                "opponents", L(opp("ace", 99, 1200), opp("bot", 100, null)),
-                "leaderboardList", L(opp("a", 600, 900), opp("b", 5000, 1300), opp("c", 0, 1100)))) } };
+                "opponents", L(opp("ace", 100, 1200), opp("bot", 101, null)),
+                "leaderboardList", L(opp("a", 601, 900), opp("b", 5000, 1300), opp("c", 0, 1100)))) } };
         GamedoniaScripts.Register("newleaguesystem", p => byLang[(string)p["langID"]]);
         Scene.Online();
         GlobalAppData.GlobalAppDataInstance.LocalisationID = SystemLanguage.German;

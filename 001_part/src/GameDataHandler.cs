@@ -75,6 +75,6 @@ public class GameDataHandler {
     /// </summary>
     public string[] convertObjectToStringArray(string strObject) {
         string strItems = strObject.Replace("[", "").Replace("]", "").Replace("\"", "").Replace("'", "").Replace(" ", "");
-        return strItems.Split(',');
+        return strItems.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
     }
 }

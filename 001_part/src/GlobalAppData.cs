@@ -56,8 +56,8 @@ public class GlobalAppData : MonoBehaviour {
     }
 
     /// <summary>
-    /// A negative xp means the cached profile's XP. XP past the last level's end stays at the last
-    /// level.
+    /// A negative xp means the cached profile's XP. A level's span includes its end, so XP landing
+    /// exactly on it fills that level's bar; XP past the last level's end stays at the last level.
     /// </summary>
     public PlayerLevelData GetPlayerLevel(int xp) {
         if (xp < 0) {
@@ -65,7 +65,7 @@ public class GlobalAppData : MonoBehaviour {
         }
         List<PlayerLevelData> levels = gameDataHandler.PlayerLevels;
         foreach (PlayerLevelData level in levels) {
-            if (xp >= level.XPBase && xp < level.XPBase + level.XPNext) {
+            if (xp >= level.XPBase && xp <= level.XPBase + level.XPNext) {
                 return level;
             }
         }

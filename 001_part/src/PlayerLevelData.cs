@@ -1,5 +1,5 @@
 /// <summary>
-/// One player level: it spans XPBase up to, but not including, XPBase + XPNext.
+/// One player level: it spans XPBase up to and including XPBase + XPNext.
 /// </summary>
 public class PlayerLevelData {
 	public PlayerLevelData() {}

@@ -19,6 +19,8 @@ public class WritingAnimation : MonoBehaviour {
     /// </summary>
     public void Initialise(string targetText) {
         this.targetText = targetText;
+        currentText = string.Empty;
+        lettersShowen = 0;
 
         textElement.text = string.Empty;
         cachedTimeSinceStartup = Time.realtimeSinceStartup;
