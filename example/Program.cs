@@ -26,6 +26,7 @@ public static class Program
         GameObject audio = new GameObject("AudioManager");
         audio.SetActive(false);
         AudioSource music = audio.AddComponent<AudioSource>();
+        music.clip = Resources.Load<AudioClip>("Audio/Music");
         AudioSource gameplay = audio.AddComponent<AudioSource>();
         AudioSource sfx = audio.AddComponent<AudioSource>();
         AudioManager audioManager = audio.AddComponent<AudioManager>();
@@ -37,14 +38,15 @@ public static class Program
         Host.Run(3f);
 
         GameDataHandler data = GlobalAppData.GlobalAppDataInstance.gameDataHandler;
+        bool adjustStarted = Adjust.StartedConfig != null && Adjust.StartedConfig.AppToken == adjust.appToken;
         Console.WriteLine("Facebook initialised: " + FB.IsInitialized + " (app activated: " + FB.AppActivated + ")");
         Console.WriteLine("Analytics started: deltaDNA " + DDNA.Instance.HasStarted + " (client " + DDNA.Instance.ClientVersion
-            + "), Adjust " + (Adjust.StartedConfig != null));
+            + "), Adjust " + adjustStarted + " (app token " + (Adjust.StartedConfig == null ? "none" : Adjust.StartedConfig.AppToken) + ")");
         Console.WriteLine("Music playing: " + music.isPlaying + " at volume " + AudioManager.AudioManagerInstance.MusicVolume);
         Console.WriteLine("Tables loaded: " + data.Missions.Count + " missions, " + data.RocketArchetypes.Count + " missile archetypes, "
             + data.missileUpgrades.Count + " missile upgrades, " + data.PlayerLevels.Count + " player levels, "
             + data.storyConfigTable.Count + " stories, " + data.deepLinkTable.Count + " deep links; tutorial mission "
             + GlobalAppData.GlobalAppDataInstance.TutorialMissionID);
-        return FB.IsInitialized && DDNA.Instance.HasStarted && music.isPlaying && data.Missions.Count > 0 ? 0 : 1;
+        return FB.IsInitialized && DDNA.Instance.HasStarted && adjustStarted && music.isPlaying && data.Missions.Count > 0 ? 0 : 1;
     }
 }

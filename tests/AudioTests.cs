@@ -8,6 +8,7 @@ public class AudioTests
     AudioManager Manager(params AudioManager.AudioData[] table)
     {
         music = Scene.Add<AudioSource>("music");
+        music.clip = new AudioClip();
         gameplay = Scene.Add<AudioSource>("gameplay");
         sfx = Scene.Add<AudioSource>("sfx");
         return Scene.Add<AudioManager>("audio", "MusicAudioSource", music, "GameplayAudioSource", gameplay,

@@ -14,7 +14,7 @@ public class OnlineAccountTests
     static OnlineServicesLoginManager LoginMgr => OnlineServicesManager.LoginManager;
     static GlobalAppData App => GlobalAppData.GlobalAppDataInstance;
     static PlayerProfileData P => App.gameDataHandler.PlayerProfile;
-    static Dictionary<string, object> Me => GamedoniaUsers.me.profile;
+    static Dictionary<string, object> Me => GamedoniaUsers.StoredProfile;
     static void Reg(string name, Func<Dictionary<string, object>, object> script) => GamedoniaScripts.Register(name, script);
     static int Calls(string name) => GamedoniaScripts.Calls.Count(c => c.Name == name);
     static int I(string key) => Me.TryGetValue(key, out object v) ? Convert.ToInt32(v) : 0;
@@ -166,6 +166,9 @@ public class OnlineAccountTests
         Assert.Equal(new[] { "ri_1", "pp_2" }, ids);
         Assert.Equal(125, amount);
         Assert.Equal(125, balance); // profile recached before the callback
+        Reg("requestlootitem", p => Scene.Row("itemID", "[]", "amount", 0));
+        Osm.RequestLootItem("ri", 1f, (ok, i, n) => ids = i);
+        Assert.Empty(ids);
         var added = new List<bool>();
         Osm.AddItemToProfile("fuel", 3, added.Add);
         Osm.AddItemToProfile("fuel", 2, added.Add);

@@ -5,6 +5,7 @@ using Xunit;
 public class UiTests
 {
     Text header, xpText, cur, next;
+    WritingAnimation writer;
     Image primary, secondary;
     GameObject levelUp;
     int fired;
@@ -77,6 +78,7 @@ public class UiTests
         row.Initialise(other, 4, 0, 2, 3);
         Assert.Equal("Done", progress.text);
         Assert.Equal(Color.green, back.color);
+        Assert.Equal(1f, bar.fillAmount);
         Assert.Equal("10", amount.text);
         Assert.Equal("PlaneIcon", rewardIcon.sprite.name);
     }
@@ -102,34 +104,38 @@ public class UiTests
         levelUp = new GameObject("levelUp");
         levelUp.SetActive(false);
         var handler = Scene.Add<PlayerLevelHandler>("result",
-            "screenHeaderTF", Scene.Add<WritingAnimation>("header", "textElement", header = T()),
+            "screenHeaderTF", writer = Scene.Add<WritingAnimation>("header", "textElement", header = T()),
             "currentLevelTF", cur = T(), "nextLevelTF", next = T(), "primaryFillBar", primary = I(),
             "secondaryFillBar", secondary = I(), "XPRewardDisplayTF", xpText = T(), "LevelUpDisplay", levelUp);
         handler.Initialise(award, won, () => fired++);
         return handler;
     }
 
+    // 180 XP + 120 lands exactly on level 2's end (100..300): the bar fills to 1, no level-up.
     [Fact]
     public void ResultScreenTypesHeaderShowsXPAnimatesBarThenTransitions()
     {
-        Result(100, 150, true, 1.5f);
-        Assert.Equal("+150XP (+50)", xpText.text);
+        Result(180, 120, true, 1.5f);
+        Assert.Equal("+120XP (+40)", xpText.text);
         Assert.Equal("2", cur.text);
         Assert.Equal("3", next.text);
-        Assert.Equal(0f, primary.fillAmount);
+        Assert.Equal(0.4f, primary.fillAmount, 4);
         Host.Run(1f);
         Assert.StartsWith(header.text, "Mission accomplished");
         Assert.InRange(header.text.Length, 1, 10);
         Host.Run(2.5f);
-        Assert.InRange(secondary.fillAmount, 0.2f, 0.55f);
+        Assert.InRange(secondary.fillAmount, 0.55f, 0.85f);
         Host.Run(1f);
-        Assert.Equal(0.75f, secondary.fillAmount);
+        Assert.Equal(1f, secondary.fillAmount);
         Host.Run(0.9f);
         Assert.Equal("Mission accomplished", header.text);
         Assert.Equal(0, fired);
         Host.Run(0.3f);
         Assert.Equal(1, fired);
         Assert.False(levelUp.activeSelf);
+        writer.Initialise("Done");
+        Host.Run(1f);
+        Assert.Equal("Done", header.text);
     }
 
     [Fact]

@@ -11,32 +11,22 @@ namespace com.adjust.sdk
     public class AdjustConfig
     {
         public string AppToken { get; private set; }
-        public AdjustEnvironment Environment { get; private set; }
-        public AdjustLogLevel? LogLevel { get; private set; }
-        public bool LaunchDeferredDeeplink { get; private set; }
-        public Action<string> DeferredDeeplinkDelegate { get; private set; }
-        public string DeferredDeeplinkSceneName { get; private set; }
 
         public AdjustConfig(string appToken, AdjustEnvironment environment)
         {
             AppToken = appToken;
-            Environment = environment;
         }
 
         public void setLogLevel(AdjustLogLevel logLevel)
         {
-            LogLevel = logLevel;
         }
 
         public void setLaunchDeferredDeeplink(bool launch)
         {
-            LaunchDeferredDeeplink = launch;
         }
 
         public void setDeferredDeeplinkDelegate(Action<string> deferredDeeplinkDelegate, string sceneName)
         {
-            DeferredDeeplinkDelegate = deferredDeeplinkDelegate;
-            DeferredDeeplinkSceneName = sceneName;
         }
     }
 

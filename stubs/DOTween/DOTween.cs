@@ -8,15 +8,13 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Unset, Linear }
 
     public abstract class Tween
     {
         public float Duration { get; protected set; }
         public float Elapsed { get; internal set; }
         public Ease Ease { get; protected set; } = Ease.Unset;
-        public bool AutoKill { get; protected set; } = true;
-        public bool IsComplete { get; internal set; }
 
         internal abstract UnityEngine.Object Target { get; }
         internal abstract void Apply(float easedProgress);
@@ -43,10 +41,9 @@ namespace DG.Tweening
             return this;
         }
 
-        /// <summary>Kept for reading; a finished tween stops either way (nothing here rewinds or restarts it).</summary>
+        /// <summary>A finished tween stops either way (nothing here rewinds or restarts it).</summary>
         public Tweener SetAutoKill(bool autoKill)
         {
-            AutoKill = autoKill;
             return this;
         }
 
@@ -142,7 +139,6 @@ namespace DG.Tweening
                 if (progress >= 1f)
                 {
                     _tweens.Remove(tween);
-                    tween.IsComplete = true;
                     try
                     {
                         tween.Complete();
@@ -158,13 +154,8 @@ namespace DG.Tweening
 
         static float Evaluate(Ease ease, float t)
         {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                default: return 1f - (1f - t) * (1f - t); // OutQuad, also for Unset
-            }
+            // Unset is DOTween's default ease, OutQuad.
+            return ease == Ease.Linear ? t : 1f - (1f - t) * (1f - t);
         }
     }
 }

@@ -21,13 +21,7 @@ namespace DeltaDNA
         public string ClientVersion { get; set; }
         public Settings Settings { get; } = new Settings();
 
-        /// <summary>The value given to UseCollectTimestamp (null if never called).</summary>
-        public bool? CollectTimestamp { get; private set; }
-
         public bool HasStarted { get; private set; }
-        public string EnvironmentKey { get; private set; }
-        public string CollectUrl { get; private set; }
-        public string EngageUrl { get; private set; }
 
         /// <summary>Generated once per instance (a new one after Reset).</summary>
         public string UserID { get; private set; } = Guid.NewGuid().ToString("N");
@@ -37,15 +31,11 @@ namespace DeltaDNA
 
         public void UseCollectTimestamp(bool useCollect)
         {
-            CollectTimestamp = useCollect;
         }
 
         public void StartSDK(string envKey, string collectUrl, string engageUrl)
         {
             HasStarted = true;
-            EnvironmentKey = envKey;
-            CollectUrl = collectUrl;
-            EngageUrl = engageUrl;
         }
 
         public void RecordEvent(GameEvent gameEvent)

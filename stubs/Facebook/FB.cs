@@ -9,9 +9,6 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>The onHideUnity given to Init (may be null).</summary>
-        public static HideUnityDelegate OnHideUnity { get; private set; }
-
         public static int ActivateAppCalls { get; private set; }
 
         public static bool AppActivated
@@ -22,7 +19,6 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
             IsInitialized = true;
-            OnHideUnity = onHideUnity;
             if (onInitComplete != null) onInitComplete();
         }
 
@@ -34,7 +30,6 @@ namespace Facebook.Unity
         public static void Reset()
         {
             IsInitialized = false;
-            OnHideUnity = null;
             ActivateAppCalls = 0;
         }
     }

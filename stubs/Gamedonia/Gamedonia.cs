@@ -3,7 +3,7 @@ using System;
 
 public static class Gamedonia
 {
-    public enum CredentialsType { Silent, Google, GameCenter }
+    public enum CredentialsType { Silent, GameCenter }
 
     /// <summary>What isInternetConnectionAvailable answers, and whether every other call can reach the server.</summary>
     public static bool InternetConnectionAvailable = true;

@@ -18,7 +18,6 @@ public class GDUser
 
 public class GDUserProfile
 {
-    public string _id;
     public Dictionary<string, object> profile = new Dictionary<string, object>();
 }
 
@@ -38,10 +37,16 @@ public static class GamedoniaUsers
     static readonly List<UserRecord> _users = new List<UserRecord>();
     static UserRecord _current;
 
-    /// <summary>The stored profile of the logged-in user (the same object GetMe answers); null before login.</summary>
+    /// <summary>The logged-in user's profile as a server reply: a copy, as GetMe answers; null before login.</summary>
     public static GDUserProfile me
     {
-        get { return _current == null ? null : _current.Profile; }
+        get { return _current == null ? null : Reply(_current); }
+    }
+
+    /// <summary>The logged-in user's profile as the server stores it, for a host's or test's server scripts; null before login.</summary>
+    public static Dictionary<string, object> StoredProfile
+    {
+        get { return _current == null ? null : _current.Profile.profile; }
     }
 
     public static void Authenticate(Gamedonia.CredentialsType type, Dictionary<string, object> credentials, Action<bool> callback)
@@ -52,8 +57,6 @@ public static class GamedoniaUsers
             Credentials wanted = new Credentials();
             if (type == Gamedonia.CredentialsType.Silent)
                 wanted.device_id = DeviceId;
-            else if (type == Gamedonia.CredentialsType.Google)
-                wanted.google_token_id = Value(credentials, "google_token_id");
             else
                 wanted.gamecenter_id = Value(credentials, "gamecenter_id");
 
@@ -122,7 +125,7 @@ public static class GamedoniaUsers
                 ok = true;
             }
         }
-        if (callback != null) callback(ok, ok ? _current.Profile : null);
+        if (callback != null) callback(ok, ok ? Reply(_current) : null);
     }
 
     public static void UpdateUser(Dictionary<string, object> profile, Action<bool> callback, bool overwrite = false)
@@ -134,12 +137,10 @@ public static class GamedoniaUsers
                 Gamedonia.Fail("UpdateUser: no profile.");
             else
             {
-                // Snapshot first: the caller may pass me.profile itself.
-                List<KeyValuePair<string, object>> entries = new List<KeyValuePair<string, object>>(profile);
                 Dictionary<string, object> stored = _current.Profile.profile;
                 if (overwrite) stored.Clear();
-                foreach (KeyValuePair<string, object> entry in entries)
-                    stored[entry.Key] = entry.Value;
+                foreach (KeyValuePair<string, object> entry in profile)
+                    stored[entry.Key] = CopyValue(entry.Value);
                 ok = true;
             }
         }
@@ -149,7 +150,7 @@ public static class GamedoniaUsers
     public static void GetMe(Action<bool, GDUserProfile> callback)
     {
         bool ok = Gamedonia.CheckConnection() && LoggedIn("GetMe");
-        if (callback != null) callback(ok, ok ? _current.Profile : null);
+        if (callback != null) callback(ok, ok ? Reply(_current) : null);
     }
 
     internal static void ResetState()
@@ -168,11 +169,32 @@ public static class GamedoniaUsers
     static UserRecord Add(Credentials credentials, Dictionary<string, object> profile)
     {
         UserRecord user = new UserRecord();
-        user.Profile = new GDUserProfile { _id = Guid.NewGuid().ToString("N") };
-        if (profile != null) user.Profile.profile = new Dictionary<string, object>(profile);
+        user.Profile = new GDUserProfile();
+        if (profile != null) user.Profile.profile = (Dictionary<string, object>)CopyValue(profile);
         user.Credentials.Add(Copy(credentials));
         _users.Add(user);
         return user;
+    }
+
+    // A server reply: a copy of the stored profile, its lists and dictionaries copied too.
+    static GDUserProfile Reply(UserRecord user)
+    {
+        return new GDUserProfile { profile = (Dictionary<string, object>)CopyValue(user.Profile.profile) };
+    }
+
+    // Values cross the wire as copies: a dictionary or list is copied, entry by entry.
+    static object CopyValue(object value)
+    {
+        Dictionary<string, object> dictionary = value as Dictionary<string, object>;
+        if (dictionary != null)
+        {
+            Dictionary<string, object> copy = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, object> entry in dictionary)
+                copy[entry.Key] = CopyValue(entry.Value);
+            return copy;
+        }
+        List<object> list = value as List<object>;
+        return list != null ? list.ConvertAll(CopyValue) : value;
     }
 
     // The user owning any of the given (non-empty) credentials, or null.

@@ -27,14 +27,10 @@ namespace GooglePlayGames
         /// <summary>The id token of the signed-in account; null or empty means no account is signed in.</summary>
         public static string SignedInIdToken;
 
-        /// <summary>The configuration given to InitializeInstance (null before).</summary>
-        public static PlayGamesClientConfiguration Configuration { get; private set; }
-
         public static bool Activated { get; private set; }
 
-        /// <summary>How many times Authenticate was called, and the silent flag of the last call.</summary>
+        /// <summary>How many times Authenticate was called.</summary>
         public static int AuthenticateCalls { get; private set; }
-        public static bool LastAuthenticateSilent { get; private set; }
 
         public static PlayGamesPlatform Instance
         {
@@ -43,7 +39,6 @@ namespace GooglePlayGames
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            Configuration = configuration;
         }
 
         public static void Activate()
@@ -54,7 +49,6 @@ namespace GooglePlayGames
         public void Authenticate(Action<bool> callback, bool silent = false)
         {
             AuthenticateCalls++;
-            LastAuthenticateSilent = silent;
             if (callback != null) callback(!string.IsNullOrEmpty(SignedInIdToken));
         }
 
@@ -68,10 +62,8 @@ namespace GooglePlayGames
             _instance = null;
             DebugLogEnabled = false;
             SignedInIdToken = null;
-            Configuration = null;
             Activated = false;
             AuthenticateCalls = 0;
-            LastAuthenticateSilent = false;
         }
     }
 }

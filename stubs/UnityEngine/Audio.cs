@@ -16,7 +16,7 @@ namespace UnityEngine {
         public static bool pause { get; set; }
     }
 
-    /// <summary>Only records state: Play/Stop set isPlaying, PlayOneShot appends to oneShotClips.</summary>
+    /// <summary>Only records state: Play (with a clip) and Stop set isPlaying, PlayOneShot appends to oneShotClips.</summary>
     public class AudioSource : Behaviour {
         [NonSerialized] private bool playing;
 
@@ -49,7 +49,7 @@ namespace UnityEngine {
         /// <summary>True after Play until Stop, except while AudioListener.pause holds this source.</summary>
         public bool isPlaying => playing && (ignoreListenerPause || !AudioListener.pause);
 
-        public void Play() { playing = true; }
+        public void Play() { playing = clip != null; }
         public void Stop() { playing = false; }
 
         public void PlayOneShot(AudioClip clip) {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok }
 
     /// <summary>Every call is recorded in Events or Transactions (stand-in lists) and answers Ok.</summary>
     public static class Analytics {
@@ -34,14 +34,8 @@ namespace UnityEngine.Analytics {
 }
 
 namespace UnityEngine.SocialPlatforms {
-    public interface ILocalUser {
-        bool authenticated { get; }
-        string id { get; }
-        void Authenticate(Action<bool> callback);
-    }
-
     /// <summary>Signed out until the host sets authenticated (and id); Authenticate never signs in.</summary>
-    public class LocalUser : ILocalUser {
+    public class LocalUser {
         public bool authenticated { get; set; }
         public string id { get; set; } = "";
 

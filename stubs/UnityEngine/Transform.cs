@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine (Unity engine): Transform, RectTransform, Camera, ParticleSystem, TrailRenderer.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
     /// <summary>Translation only: position = parent.position + localPosition; rotation is just stored.</summary>
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 
@@ -51,7 +50,6 @@ namespace UnityEngine {
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
     public class RectTransform : Transform {

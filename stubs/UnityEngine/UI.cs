@@ -11,6 +11,9 @@ namespace UnityEngine.UI {
     public class Image : Graphic {
         public Sprite sprite { get; set; }
 
-        public float fillAmount { get; set; } = 1f;
+        private float fill = 1f;
+
+        /// <summary>Kept in 0..1, as Unity's.</summary>
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 }
