@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
@@ -36,6 +38,12 @@ public class SystemTests
         public List<int> Numbers;
         public Mood Mood;
         public Marked Tag;
+        public byte[] Bytes, SameBytes;
+        public Node[] Pair;
+        public int[] Ints;
+        public decimal Price;
+        public DateTime When;
+        public sbyte Trim;
         public int Count { get; set; }
         private int hidden;
         public int Hidden { get { return hidden; } }
@@ -50,6 +58,18 @@ public class SystemTests
         public int Dropped;
         [Keep] private string secret;
         public string Secret { get { return secret; } set { secret = value; } }
+    }
+
+    // A network stream's way: each read returns at most one byte.
+    private class Trickle : MemoryStream
+    {
+        public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+    }
+
+    private class NoMarked : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName) =>
+            typeName.EndsWith("Marked") ? null : Assembly.Load(assemblyName).GetType(typeName, true);
     }
 
     private class Settings
@@ -71,11 +91,17 @@ public class SystemTests
         a.Next = a.Shared = b;
         a.Nodes = new List<Node> { b, null, a };
         a.Tag = new Marked { Kept = 5, Dropped = 6, Secret = "s" };
-        MemoryStream stream = new MemoryStream();
+        a.Bytes = a.SameBytes = new byte[] { 7, 8 };
+        a.Pair = new[] { b, a };
+        a.Ints = new[] { 4, 5 };
+        (a.Price, a.When, a.Trim) = (19.99m, new DateTime(2026, 12, 14, 4, 30, 0, DateTimeKind.Utc), -3);
+        MemoryStream stream = new Trickle();
         new HierarchicBinaryFormatter().Serialize(stream, a);
         stream.Position = 0;
 
         Node r = (Node)new HierarchicBinaryFormatter().Deserialize(stream);
+        stream.Position = 0;
+        Assert.Throws<SerializationException>(() => new HierarchicBinaryFormatter { Binder = new NoMarked() }.Deserialize(stream));
 
         Assert.Equal("a", r.Name);
         Assert.Equal("ünï", r.Next.Name);
@@ -90,6 +116,11 @@ public class SystemTests
         Assert.Equal(5, r.Tag.Kept);
         Assert.Equal(0, r.Tag.Dropped);
         Assert.Equal("s", r.Tag.Secret);
+        Assert.Equal(new byte[] { 7, 8 }, r.Bytes);
+        Assert.Same(r.Bytes, r.SameBytes);
+        Assert.Equal(new[] { r.Next, r }, r.Pair);
+        Assert.Equal(new[] { 4, 5 }, r.Ints);
+        Assert.Equal((19.99m, a.When, (sbyte)-3), (r.Price, r.When, r.Trim));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
@@ -33,9 +34,10 @@ namespace System.Runtime.Serialization.Formatters.Binary
 	public class HierarchicBinaryFormatter : IFormatter, IDisposable
 	{
 		/// <summary>
-		/// The binder, context and surrogate selector are ignored. Setting them has no effect.
+		/// The context and surrogate selector are ignored. Setting them has no effect. A binder, when
+		/// set, resolves every type named in the stream; a type it answers null for is refused.
 		/// </summary>
-		public SerializationBinder Binder { get { return null; } set { } }
+		public SerializationBinder Binder { get; set; }
 		public StreamingContext Context { get { return default(StreamingContext); } set { } }
 		public ISurrogateSelector SurrogateSelector { get { return null; } set { } }
 
@@ -64,12 +66,12 @@ namespace System.Runtime.Serialization.Formatters.Binary
 		public void Serialize(Stream stream, object obj, Type[] defaultSerializationAttributes)
 		{
 			// Ids are fresh for each call, so shared references are kept only within one stream.
-			Dictionary<object, object> ids = new Dictionary<object, object>();
+			Dictionary<object, object> ids = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			int nextId = 0;
 			SerializeObject(stream, obj, ids, ref nextId, IdProvider, defaultSerializationAttributes);
 		}
 
-		private static readonly Dictionary<Type, ReadOnlyCollection<KeyValuePair<MemberInfo, byte[]>>> cachedMemberInfos = new Dictionary<Type, ReadOnlyCollection<KeyValuePair<MemberInfo, byte[]>>>();
+		private static readonly ConcurrentDictionary<Type, ReadOnlyCollection<KeyValuePair<MemberInfo, byte[]>>> cachedMemberInfos = new ConcurrentDictionary<Type, ReadOnlyCollection<KeyValuePair<MemberInfo, byte[]>>>();
 		private static void SerializeObject(Stream stream, object obj, Dictionary<object, object> ids, ref int nextId, Converter<object, object> idProvider, Type[] defaultSerializationAttributes)
 		{
 			try
@@ -118,14 +120,14 @@ namespace System.Runtime.Serialization.Formatters.Binary
 						}
 						else
 						{
-							// Primitives and enums are written raw. Other structs fall through to
+							// Primitives, decimals, dates and enums are written raw. Other structs fall through to
 							// member-by-member writing.
 							if (!obj.GetType().IsValueType || !WriteBytes(stream, obj))
 							{
 								if (obj is IList)
 								{
 									// Lists write a count and then each element. Reading rebuilds
-									// them through IList.Add.
+									// arrays by index and other lists through IList.Add.
 									WriteBytes(stream, ((IList)obj).Count);
 									foreach (object value in ((IList)obj))
 										SerializeObject(stream, value, ids, ref nextId, idProvider, defaultSerializationAttributes);
@@ -196,7 +198,7 @@ namespace System.Runtime.Serialization.Formatters.Binary
 											}
 										}
 										serializedMembers = fields.AsReadOnly();
-										cachedMemberInfos.Add(obj.GetType(), serializedMembers);
+										cachedMemberInfos[obj.GetType()] = serializedMembers;
 									}
 									foreach (KeyValuePair<MemberInfo, byte[]> p in serializedMembers)
 									{
@@ -220,7 +222,7 @@ namespace System.Runtime.Serialization.Formatters.Binary
 			{
 				// Wraps the failure with the failing type's name. Nested objects nest these
 				// exceptions.
-				throw new SerializationException(new SerializationException().Message + " (Type \"" + obj.GetType().AssemblyQualifiedName + "\")", e);
+				throw new SerializationException(new SerializationException().Message + " (Type \"" + (obj == null ? "<null>" : obj.GetType().AssemblyQualifiedName) + "\")", e);
 			}
 		}
 
@@ -234,10 +236,10 @@ namespace System.Runtime.Serialization.Formatters.Binary
 		public object Deserialize(Stream stream, object obj)
 		{
 			Dictionary<object, object> ids = new Dictionary<object, object>();
-			return DeserializeObject(stream, ids, IdProvider, obj);
+			return DeserializeObject(stream, ids, IdProvider, Binder, obj);
 		}
 
-		private static object DeserializeObject(Stream stream, Dictionary<object, object> ids, Converter<object, object> idProvider, object fill)
+		private static object DeserializeObject(Stream stream, Dictionary<object, object> ids, Converter<object, object> idProvider, SerializationBinder binder, object fill)
 		{
 			object o = null;
 			string assemblyName = null;
@@ -256,7 +258,7 @@ namespace System.Runtime.Serialization.Formatters.Binary
 						1
 					}, 0, 1))
 					{
-						id = DeserializeObject(stream, ids, idProvider, null);
+						id = DeserializeObject(stream, ids, idProvider, binder, null);
 						try
 						{
 							// An id that is neither provided nor already known means the full
@@ -270,17 +272,22 @@ namespace System.Runtime.Serialization.Formatters.Binary
 					if (o == null)
 					{
 						typeName = (string)ReadBytes(stream, typeof(string));
-						// Passing true makes an unknown type name throw instead of returning null.
-						Type type = Assembly.Load(assemblyName).GetType(typeName, true);
+						Type type = LoadType(binder, assemblyName, typeName);
 						if (type == typeof(string))
 							o = (string)ReadBytes(stream, typeof(string));
 						else if (type == typeof(byte[]))
+						{
 							o = (byte[])ReadBytes(stream, typeof(byte[]));
+							if (id != null)
+								ids.Add(id, o);
+						}
 						else if (!type.IsValueType || (o = ReadBytes(stream, type)) == null)
 						{
 							o = fill;
+							// An array's length comes first, as it is needed to create it.
+							int count = type.IsArray ? (int)ReadBytes(stream, typeof(int)) : 0;
 							if (o == null)
-								o = Activator.CreateInstance(type, true);
+								o = type.IsArray ? Array.CreateInstance(type.GetElementType(), count) : Activator.CreateInstance(type, true);
 
 							// The object is registered before its members are read, so references
 							// back to it resolve.
@@ -289,9 +296,13 @@ namespace System.Runtime.Serialization.Formatters.Binary
 
 							if (o is IList)
 							{
-								int count = (int)ReadBytes(stream, typeof(int));
-								while (count-- > 0)
-									((IList)o).Add(DeserializeObject(stream, ids, idProvider, null));
+								if (!type.IsArray)
+									count = (int)ReadBytes(stream, typeof(int));
+								for (int i = 0; i < count; i++)
+									if (type.IsArray)
+										((IList)o)[i] = DeserializeObject(stream, ids, idProvider, binder, null);
+									else
+										((IList)o).Add(DeserializeObject(stream, ids, idProvider, binder, null));
 							}
 							else
 							{
@@ -306,11 +317,11 @@ namespace System.Runtime.Serialization.Formatters.Binary
 									{
 										assemblyName = (string)ReadBytes(stream, typeof(string));
 										typeName = (string)ReadBytes(stream, typeof(string));
-										type = Assembly.Load(assemblyName).GetType(typeName, true);
+										type = LoadType(binder, assemblyName, typeName);
 										name = (string)ReadBytes(stream, typeof(string));
 									}
 									MemberInfo mi = type.GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0];
-									object value = DeserializeObject(stream, ids, idProvider, null);
+									object value = DeserializeObject(stream, ids, idProvider, binder, null);
 									// A DeserializationException from the id provider marks a
 									// value to skip, which leaves the member unchanged.
 									if (!(value is DeserializationException))
@@ -334,6 +345,20 @@ namespace System.Runtime.Serialization.Formatters.Binary
 				throw new SerializationException(new SerializationException().Message + " (Type \"" + (string.IsNullOrEmpty(typeName) ? "<Unknown Type>" : typeName) + ", " + (string.IsNullOrEmpty(assemblyName) ? "<Unknown Assembly>" : assemblyName) + "\")", e);
 			}
 			return o;
+		}
+
+		/// <summary>
+		/// Resolves a type named in the stream: through the binder when one is set, which refuses a
+		/// type by answering null; otherwise any loadable type, and an unknown name throws.
+		/// </summary>
+		private static Type LoadType(SerializationBinder binder, string assemblyName, string typeName)
+		{
+			if (binder == null)
+				return Assembly.Load(assemblyName).GetType(typeName, true);
+			Type type = binder.BindToType(assemblyName, typeName);
+			if (type == null)
+				throw new SerializationException();
+			return type;
 		}
 
 		/// <summary>
@@ -380,6 +405,15 @@ namespace System.Runtime.Serialization.Formatters.Binary
 				bytes = BitConverter.GetBytes((uint)obj);
 			if (obj.GetType() == typeof(ulong))
 				bytes = BitConverter.GetBytes((ulong)obj);
+			if (obj.GetType() == typeof(sbyte))
+				bytes = new byte[1]{ (byte)(sbyte)obj };
+			if (obj.GetType() == typeof(decimal))
+			{
+				bytes = new byte[16];
+				Buffer.BlockCopy(decimal.GetBits((decimal)obj), 0, bytes, 0, bytes.Length);
+			}
+			if (obj.GetType() == typeof(DateTime))
+				bytes = BitConverter.GetBytes(((DateTime)obj).ToBinary());
 
 			if (bytes != null)
 				stream.Write(bytes, 0, bytes.Length);
@@ -399,17 +433,17 @@ namespace System.Runtime.Serialization.Formatters.Binary
 			if (type == typeof(byte[]))
 			{
 				bytes = new byte[4];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				bytes = new byte[BitConverter.ToInt32(bytes, 0)];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = bytes;
 			}
 			if (type == typeof(string))
 			{
 				bytes = new byte[4];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				bytes = new byte[BitConverter.ToInt32(bytes, 0)];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 			}
 			if (type.IsEnum)
@@ -421,68 +455,88 @@ namespace System.Runtime.Serialization.Formatters.Binary
 			if (type == typeof(bool))
 			{
 				bytes = new byte[1];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToBoolean(bytes, 0);
 			}
 			if (type == typeof(byte))
 			{
 				bytes = new byte[1];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = bytes[0];
 			}
 			if (type == typeof(char))
 			{
 				bytes = new byte[2];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToChar(bytes, 0);
 			}
 			if (type == typeof(double))
 			{
 				bytes = new byte[8];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToDouble(bytes, 0);
 			}
 			if (type == typeof(short))
 			{
 				bytes = new byte[2];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToInt16(bytes, 0);
 			}
 			if (type == typeof(int))
 			{
 				bytes = new byte[4];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToInt32(bytes, 0);
 			}
 			if (type == typeof(long))
 			{
 				bytes = new byte[8];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToInt64(bytes, 0);
 			}
 			if (type == typeof(float))
 			{
 				bytes = new byte[4];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToSingle(bytes, 0);
 			}
 			if (type == typeof(ushort))
 			{
 				bytes = new byte[2];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToUInt16(bytes, 0);
 			}
 			if (type == typeof(uint))
 			{
 				bytes = new byte[4];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToUInt32(bytes, 0);
 			}
 			if (type == typeof(ulong))
 			{
 				bytes = new byte[8];
-				stream.Read(bytes, 0, bytes.Length);
+				stream.ReadExactly(bytes, 0, bytes.Length);
 				value = BitConverter.ToUInt64(bytes, 0);
+			}
+			if (type == typeof(sbyte))
+			{
+				bytes = new byte[1];
+				stream.ReadExactly(bytes, 0, bytes.Length);
+				value = (sbyte)bytes[0];
+			}
+			if (type == typeof(decimal))
+			{
+				bytes = new byte[16];
+				stream.ReadExactly(bytes, 0, bytes.Length);
+				int[] bits = new int[4];
+				Buffer.BlockCopy(bytes, 0, bits, 0, bytes.Length);
+				value = new decimal(bits);
+			}
+			if (type == typeof(DateTime))
+			{
+				bytes = new byte[8];
+				stream.ReadExactly(bytes, 0, bytes.Length);
+				value = DateTime.FromBinary(BitConverter.ToInt64(bytes, 0));
 			}
 
 			if (enumType != null)
