@@ -26,8 +26,9 @@ public class OnlineAccountTests
     {
         Scene.Reset();
         Scene.Online();
-        Reg("createdefaultprofile", p => { Me["username"] = GamedoniaUsers.DeviceId; return Me["softCurrency"] = 100; });
         var results = new List<bool>();
+        LoginMgr.GamedoniaLogin((ok, msg) => results.Add(ok)); // no default profile script: fails
+        Reg("createdefaultprofile", p => { Me["username"] = GamedoniaUsers.DeviceId; return Me["softCurrency"] = 100; });
         PlayerPrefs.SetInt("currentPlaneIndex", 3);
         LoginMgr.GamedoniaLogin((ok, msg) => results.Add(ok));
         Assert.Equal(100, P.softCurrency);
@@ -36,10 +37,10 @@ public class OnlineAccountTests
         Me["softCurrency"] = 40;
         PlayerPrefs.SetInt("currentPlaneIndex", 3);
         LoginMgr.GamedoniaLogin((ok, msg) => results.Add(ok));
-        Assert.Equal(new[] { true, true }, results);
+        Assert.Equal(new[] { false, true, true }, results);
         Assert.Equal(40, P.softCurrency);
         Assert.Equal(3, PlayerPrefs.GetInt("currentPlaneIndex"));
-        Assert.Equal(1, Calls("createdefaultprofile"));
+        Assert.Equal(2, Calls("createdefaultprofile"));
     }
 
     [Fact]
@@ -51,12 +52,15 @@ public class OnlineAccountTests
         Reg("createdefaultprofile", p => Me["username"] = "pilot");
         var results = new List<string>();
         Action login = () => LoginMgr.GamedoniaLogin((ok, msg) => results.Add(ok ? "ok" : msg));
+        Social.localUser.authenticated = true; // signed in, but the platform gives no id token
+        login();
+        Social.localUser.authenticated = false;
         login();
         Assert.Equal(2, PlayGamesPlatform.AuthenticateCalls);
         PlayGamesPlatform.SignedInIdToken = "tok";
         login();
         login(); // existing account: CreateUser fails, login goes on
-        Assert.Equal(new[] { "E003 - Failed to login.", "ok", "ok" }, results);
+        Assert.Equal(new[] { "E001 - Failed to login.", "E003 - Failed to login.", "ok", "ok" }, results);
         Assert.True(PlayGamesPlatform.Activated);
         Assert.Equal(1, Calls("createdefaultprofile"));
     }
@@ -259,12 +263,13 @@ public class OnlineAccountTests
         Scene.Reset();
         Scene.Online();
         Login();
-        Reg("awarditemtoprofile", Award);
         var results = new List<bool>();
+        LoginMgr.Deeplink("strato://reward/welcome", results.Add); // the award fails: not used up
+        Reg("awarditemtoprofile", Award);
         LoginMgr.Deeplink("strato://reward/welcome?src=mail", results.Add);
         LoginMgr.Deeplink("strato://reward/welcome", results.Add);
         LoginMgr.Deeplink("strato://reward/nope", results.Add);
-        Assert.Equal(new[] { true, false, false }, results);
+        Assert.Equal(new[] { false, true, false, false }, results);
         Assert.Equal(1, I("fuel"));
         Assert.Equal(new object[] { "welcome" }, (List<object>)Me["deepLinks"]);
     }

@@ -49,6 +49,10 @@ public class OnlineWorldTests
         Assert.Empty(box);
         mails.GetAllMails((ok, l) => all = l);
         Assert.Empty(all);
+        GamedoniaScripts.Register("mailsystem", null);
+        bool okFail = true;
+        mails.GetAllMails((ok, l) => okFail = ok || l != null);
+        Assert.False(okFail);
     }
 
     [Fact]
@@ -207,9 +211,10 @@ public class OnlineWorldTests
         OnlineServicesMissionManager.GetSpawnedAICommander((ok, l) => answers.Add(ok || l != null));
         OnlineServicesMissionManager.GetAvailableMissionStories("carrier_screen", null, (ok, l) => answers.Add(ok || l != null));
         OnlineServicesManager.MultiplayManager.GetAvailableMultiplayEventList(l => answers.Add(l != null));
-        OnlineServicesManager.MultiplayManager.UpdateEloToServer("me", 1000, "foe", 1000, true, "g1", null);
+        OnlineServicesManager.MultiplayManager.UpdateEloToServer("me", 1000, "foe", 1000, true, "g1", (ok, r) => answers.Add(ok || r != null));
+        OnlineServicesManager.LoginManager.PlayAdvertisement((valid, reward) => answers.Add(valid || reward));
 
-        Assert.Equal(Enumerable.Repeat((object)false, 7), answers);
+        Assert.Equal(Enumerable.Repeat((object)false, 9), answers);
         Assert.Empty(GamedoniaScripts.Calls);
     }
 }

@@ -39,6 +39,10 @@ public class UiTests
         row.Initialise(Data("plane"), 1, 4, 3, 3);
         Assert.Equal("1", amount.text);
         Assert.Equal("PlaneIcon", rewardIcon.sprite.name);
+
+        row.Initialise(Data("coins"), 5, 10, 4, 4); // no reward entry for level 4
+        Assert.Equal("1", amount.text);
+        Assert.Equal(0.5f, bar.fillAmount);
     }
 
     [Fact]
@@ -72,14 +76,18 @@ public class UiTests
         Assert.Equal("placeholder", icon.sprite.name);
         Assert.Equal(Color.white, back.color);
 
-        // Done, and a level other than 1 leaves the reward as it was.
+        // Done at level 2: level 2's reward; a level past the Rewards list leaves it as it was.
         AchievementData other = Data("coins");
         other.Rewards = "99:98";
         row.Initialise(other, 4, 0, 2, 3);
         Assert.Equal("Done", progress.text);
         Assert.Equal(Color.green, back.color);
         Assert.Equal(1f, bar.fillAmount);
-        Assert.Equal("10", amount.text);
+        Assert.Equal("98", amount.text);
+        Assert.Null(rewardIcon.sprite);
+        row.Initialise(Data("PlaneIcon"), 4, 0, 3, 3);
+        row.Initialise(other, 4, 0, 3, 3);
+        Assert.Equal("30", amount.text);
         Assert.Equal("PlaneIcon", rewardIcon.sprite.name);
     }
 
@@ -173,9 +181,11 @@ public class UiTests
     }
 
     [Fact]
-    public void SkipDisplayFiresTheTransitionAtOnce()
+    public void SkipDisplayFiresTheTransitionAtOnceAndOnlyOnce()
     {
         Result(0, 10, true).skipDisplay();
+        Assert.Equal(1, fired);
+        Host.Run(6f);
         Assert.Equal(1, fired);
     }
 }

@@ -33,9 +33,8 @@ public class AchievementListButtonElementHandler : MonoBehaviour {
         levelTF.text = currentLevel + "/" + maxLevel;
         string[] rewards = data.Rewards.Split(':');
 
-        // Guards by maxProgress, not by the rewards count, so the index is bounded only when the
-        // two agree.
-        if(currentLevel -1 < maxProgress) {
+        // A level past the last Rewards entry leaves the reward fields as they were.
+        if(currentLevel -1 < rewards.Length) {
             rewardAmount.text = rewards[currentLevel - 1];
 
             if (data.RewardType == "plane" && rewardIcon != null) {

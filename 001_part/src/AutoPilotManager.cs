@@ -36,9 +36,10 @@ public class AutoPilotManager
 		}
 		set
 		{
-			if (AutoPilotManager._Enabled != value)
+			if (AutoPilotManager._Enabled != value || !AutoPilotManager._Initialized)
 			{
-				// PlayerPrefs is written only when the value actually changes.
+				// PlayerPrefs is written only when the value actually changes, or before the stored
+				// choice has been read.
 				PlayerPrefs.SetInt("AUTO_PILOT_ENABLED", (!value) ? 0 : 1);
 			}
 			AutoPilotManager._Enabled = value;

@@ -42,9 +42,9 @@ public class ChallengeListButtonElementHandler : MonoBehaviour {
         
         string[] rewards = data.Rewards.Split(':');
 
-        // Only level 1 rewards are shown; any other level is logged and leaves the reward fields
-        // unchanged.
-        if (currentLevel == 1) {
+        // The reward of the current level is shown; a level without a Rewards entry is logged and
+        // leaves the reward fields unchanged.
+        if (currentLevel >= 1 && currentLevel <= rewards.Length) {
             rewardAmount.text = rewards[currentLevel - 1];
             rewardIcon.sprite = GlobalAppData.GlobalAppDataInstance.GetIconForID(data.RewardType, false);
         } else {

@@ -411,7 +411,7 @@ public class Damage_Manager_AI : MonoBehaviour {
 		float fReceivedDamage = 0;
 
 		Health -= amount;
-		Health = Mathf.Max (Health, fKeepMinHealthFraction * MaxHealth);
+		Health = Mathf.Max (Health, Mathf.Min (fHealthPrev, fKeepMinHealthFraction * MaxHealth));
 
 		fReceivedDamage = fHealthPrev - Health;
 		float fnDamage = fReceivedDamage;

@@ -211,8 +211,10 @@ public class DefensePhaseDeployCounterMeasures : MonoBehaviour
                     }
                   }
                   else {
-                    //i.e. use multiple counter usage
-                    fCounterEnergy -= Math.Max( float.Epsilon, Time.deltaTime);
+                    //i.e. use multiple counter usage; OnGUI runs for several events a frame, the
+                    //energy drops once, on repaint
+                    if (Event.current.type == EventType.Repaint)
+                        fCounterEnergy -= Math.Max( float.Epsilon, Time.deltaTime);
 					  missile.ChangeLockState( Weapon_Manager_Missile.LockOnState.Locking);
                   }
                 }

@@ -51,6 +51,7 @@ public class OnlineServicesLoginManager
             if (string.IsNullOrEmpty(idToken))
             {
                 Debug.Log("[SSLog] null idToken");
+                callback(user);
             }
             else
             {
@@ -127,6 +128,11 @@ public class OnlineServicesLoginManager
             _CreateNewGamedoniaUser((UserContainer userContainer) =>
             {
                 GDUser userGamedonia = userContainer.userGamedonia;
+                if (userGamedonia == null)
+                {
+                    cbLoginComplete(false, "E001 - Failed to login.");
+                    return;
+                }
 
                 Debug.Log("[SSLog] Called CreateUser.");
                 GamedoniaUsers.CreateUser(userGamedonia, (bool bSuccessCreateUser) =>
@@ -279,6 +285,7 @@ public class OnlineServicesLoginManager
                     else
                     {
                         Debug.LogWarning("UNABLE TO GET UPDATED PROFILE FROM SERVER");
+                        FailLogin(loginCompleteCallback, "UNABLE TO GET UPDATED PROFILE FROM SERVER");
                     }
                 });
         }
@@ -289,6 +296,14 @@ public class OnlineServicesLoginManager
         if (loginCompleteCallback != null)
         {
             loginCompleteCallback(true, "string");
+        }
+    }
+
+    private void FailLogin(Action<bool, string> loginCompleteCallback, string error)
+    {
+        if (loginCompleteCallback != null)
+        {
+            loginCompleteCallback(false, error);
         }
     }
 
@@ -312,18 +327,21 @@ public class OnlineServicesLoginManager
                                         else
                                         {
                                             Debug.LogWarning("UNABLE TO GET UPDATED PROFILE FROM SERVER");
+                                            FailLogin(loginCompleteCallback, "UNABLE TO GET UPDATED PROFILE FROM SERVER");
                                         }
                                     });
                             }
                             else
                             {
                                 Debug.LogWarning("FAILED TO CREATE DEFAULT PROFILE");
+                                FailLogin(loginCompleteCallback, "FAILED TO CREATE DEFAULT PROFILE");
                             }
                         });
                 }
                 else
                 {
                     Debug.LogWarning("No internet connection available");
+                    FailLogin(loginCompleteCallback, "no connection");
                 }
             });
     }
@@ -472,7 +490,10 @@ public class OnlineServicesLoginManager
                             callback(bAdRewardValid, bRewardPlayer);
                         });
                 }
-
+                else
+                {
+                    callback(false, false);
+                }
             });
     }
 
@@ -496,8 +517,19 @@ public class OnlineServicesLoginManager
         {
             OnlineServicesManager.OnlineServicesManagerInstance.AddItemToProfile(deepLinkConfigData.reward, 1, (bool success) =>
                 {
+                    // The link is recorded as used only once the reward is in the refreshed profile.
+                    if (success == false)
+                    {
+                        callback(false);
+                        return;
+                    }
                     OnlineServicesManager.OnlineServicesManagerInstance.GetLatestProfileFromServer((bool s) =>
                         {
+                            if (s == false)
+                            {
+                                callback(false);
+                                return;
+                            }
                             profile = AlmeliaUtility.GetPlayerProfileData();
                             if (profile.deepLinks == null)
                                 profile.deepLinks = new List<object>();

@@ -34,6 +34,10 @@ public class OnlineServicesMailManager
                         }
                         callback(true,MailList);
                     }
+                    else if(callback != null)
+                    {
+                        callback(false,null);
+                    }
                 } );
             }
             else

@@ -91,6 +91,8 @@ public class OnlineServicesMultiplayManager
                         callback(false, null);
                     }
                 });
+            } else if (callback != null) {
+                callback(false, null);
             }
         });
     }

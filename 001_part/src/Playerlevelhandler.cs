@@ -217,12 +217,13 @@ public class PlayerLevelHandler : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Fires the transition at once; the Update timers keep running and may fire the callback again
-    /// later.
+    /// Fires the transition at once; the callback is dropped so the Update timers do not fire it
+    /// again later.
     /// </summary>
     public void skipDisplay() {
         if (transitionCallback != null) {
             transitionCallback();
+            transitionCallback = null;
         }
     }
 }

@@ -22,6 +22,14 @@ namespace UnityEngine {
         public static Color color { get; set; } = Color.white;
     }
 
+    /// <summary>The GUI event OnGUI is running for; the host runs OnGUI once for each a frame.</summary>
+    public class Event {
+        public static Event current { get; internal set; }
+        public EventType type { get; internal set; }
+    }
+
+    public enum EventType { Layout, Repaint }
+
     public enum RuntimePlatform {
         OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor
     }
