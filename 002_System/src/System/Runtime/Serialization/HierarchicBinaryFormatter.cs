@@ -120,8 +120,8 @@ namespace System.Runtime.Serialization.Formatters.Binary
 						}
 						else
 						{
-							// Primitives, decimals, dates and enums are written raw. Other structs fall through to
-							// member-by-member writing.
+							// Primitives, decimals, dates and enums are written raw. Other structs
+							// fall through to member-by-member writing.
 							if (!obj.GetType().IsValueType || !WriteBytes(stream, obj))
 							{
 								if (obj is IList)
