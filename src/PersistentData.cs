@@ -24,7 +24,7 @@ using UnityEngine;
 /// </summary>
 public class PersistentData : MonoBehaviour
 {
-	private static GameObject _get;
+	private static GameObject _holder;
 	private string className;
 	private byte[] data;
 	private static readonly HierarchicBinaryFormatter Formatter = new HierarchicBinaryFormatter();
@@ -35,38 +35,38 @@ public class PersistentData : MonoBehaviour
 	/// </summary>
 	public static void Save(object o)
 	{
-		if (_get == null)
+		if (_holder == null)
 		{
 			foreach (GameObject current in GameObject.FindGameObjectsWithTag("EditorOnly"))
 				if (current.name == typeof(PersistentData).Name)
 				{
-					_get = current;
+					_holder = current;
 					break;
 				}
 
-			if (_get == null)
+			if (_holder == null)
 			{
-				_get = new GameObject(typeof(PersistentData).Name);
+				_holder = new GameObject(typeof(PersistentData).Name);
 				// The holder is hidden from the hierarchy, is not saved with the scene and cannot
 				// be edited.
-				_get.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.NotEditable;
-				_get.tag = "EditorOnly";
+				_holder.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.NotEditable;
+				_holder.tag = "EditorOnly";
 			}
 		}
 
 		PersistentData persistentData = null;
-		foreach (PersistentData i in _get.GetComponents<PersistentData>())
+		foreach (PersistentData stored in _holder.GetComponents<PersistentData>())
 		{
-			if (i.className == typeof(PersistentData).Name + o.GetType().FullName)
+			if (stored.className == typeof(PersistentData).Name + o.GetType().FullName)
 			{
-				persistentData = i;
+				persistentData = stored;
 				break;
 			}
 		}
 
 		if (persistentData == null)
 		{
-			persistentData = _get.AddComponent<PersistentData>();
+			persistentData = _holder.AddComponent<PersistentData>();
 			persistentData.className = typeof(PersistentData).Name + o.GetType().FullName;
 		}
 
@@ -85,25 +85,25 @@ public class PersistentData : MonoBehaviour
 	/// </summary>
 	public static void Load(object o)
 	{
-		if (_get == null)
+		if (_holder == null)
 		{
 			foreach (GameObject current in GameObject.FindGameObjectsWithTag("EditorOnly"))
 				if (current.name == typeof(PersistentData).Name)
 				{
-					_get = current;
+					_holder = current;
 					break;
 				}
 		}
 
-		if (_get != null)
+		if (_holder != null)
 		{
-			foreach (PersistentData i in _get.GetComponents<PersistentData>())
+			foreach (PersistentData stored in _holder.GetComponents<PersistentData>())
 			{
-				if (i.className == typeof(PersistentData).Name + o.GetType().FullName)
+				if (stored.className == typeof(PersistentData).Name + o.GetType().FullName)
 				{
 					try
 					{
-						using (MemoryStream stream = new MemoryStream(i.data))
+						using (MemoryStream stream = new MemoryStream(stored.data))
 							Formatter.Deserialize(stream, o);
 					}
 					catch (Exception e) { }

@@ -23,30 +23,29 @@ public static class Sheet<T> where T : class
 
 		try
 		{
-			ReadOnlyCollection<ReadOnlyCollection<string>> rows = null;
 			ReadOnlyCollection<FieldInfo> fields = Array.AsReadOnly(typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
-			List<ReadOnlyCollection<string>> t = new List<ReadOnlyCollection<string>>();
-			rows = t.AsReadOnly();
+			List<ReadOnlyCollection<string>> parsedRows = new List<ReadOnlyCollection<string>>();
+			ReadOnlyCollection<ReadOnlyCollection<string>> rows = parsedRows.AsReadOnly();
 			// For T = A.B.Item the resource path is "A/B.Item". Without a namespace it is just
 			// "Item".
 			string text = Resources.Load<TextAsset>((typeof(T).Namespace ?? "").Replace(".", "/") + (typeof(T).Namespace != null ? "." : "") + typeof(T).Name).text;
 			if (!string.IsNullOrEmpty(text))
 			{
 				int i = 0;
-				List<string> u = new List<string>();
+				List<string> cells = new List<string>();
 				for (; i < text.Length; i++)
 				{
 					// Quoted cells may hold commas and line breaks. A doubled quote inside a
 					// quoted cell stands for one quote.
-					bool key = text[i] == '\"';
-					if (key)
+					bool quoted = text[i] == '\"';
+					if (quoted)
 						i++;
 
-					int num = i;
+					int start = i;
 					for (; i < text.Length; i++)
-						if (!key && (text[i] == ',' || text[i] == '\n' || text[i] == '\r'))
+						if (!quoted && (text[i] == ',' || text[i] == '\n' || text[i] == '\r'))
 							break;
-						else if (key && text[i] == '"')
+						else if (quoted && text[i] == '"')
 						{
 							if (i < text.Length - 1 && text[i + 1] == '"')
 								i++;
@@ -54,14 +53,14 @@ public static class Sheet<T> where T : class
 								break;
 						}
 
-					u.Add(text.Substring(num, i - num).Replace("\"\"", "\""));
-					if (key)
+					cells.Add(text.Substring(start, i - start).Replace("\"\"", "\""));
+					if (quoted)
 						i++;
 
 					if (i >= text.Length || text[i] == '\n' || text[i] == '\r')
 					{
-						t.Add(u.AsReadOnly());
-						u = new List<string>();
+						parsedRows.Add(cells.AsReadOnly());
+						cells = new List<string>();
 						// A "\r\n" pair counts as a single line break, so it does not add an empty
 						// row.
 						if (i < text.Length - 1 && text[i] == '\r' && text[i + 1] == '\n')
@@ -72,57 +71,57 @@ public static class Sheet<T> where T : class
 
 			if (rows != null && rows.Count > 0)
 			{
-				int index = -1;
-				List<int> indexes = new List<int>();
-				int num = 0;
+				int headerIndex = -1;
+				List<int> headerRows = new List<int>();
+				int bestMatchCount = 0;
 				// The header is the first row that matches the most field names. Later rows
 				// matching the same number of names are treated as repeated headers and skipped.
 				// Example: with fields Id and Name, a first row of "Id,Name" matches 2, so it
 				// becomes the header.
 				for (int i = 0; i < rows.Count; i++)
 				{
-					int k = 0;
+					int matchCount = 0;
 					foreach (FieldInfo fieldInfo in fields)
-						for (int l = 0; l < rows[i].Count; l++)
-							if (rows[i][l] == fieldInfo.Name)
+						for (int cell = 0; cell < rows[i].Count; cell++)
+							if (rows[i][cell] == fieldInfo.Name)
 							{
-								k++;
+								matchCount++;
 								break;
 							}
 
-					if (k > 0)
+					if (matchCount > 0)
 					{
-						if (num < k)
+						if (bestMatchCount < matchCount)
 						{
-							indexes.Clear();
-							num = k;
-							index = i;
+							headerRows.Clear();
+							bestMatchCount = matchCount;
+							headerIndex = i;
 						}
 
-						if (num == k)
-							indexes.Add(i);
+						if (bestMatchCount == matchCount)
+							headerRows.Add(i);
 					}
 				}
-				if (index != -1)
-					for (int i = index + 1; i < rows.Count; i++)
-						if (!indexes.Contains(i))
+				if (headerIndex != -1)
+					for (int i = headerIndex + 1; i < rows.Count; i++)
+						if (!headerRows.Contains(i))
 						{
 							// T needs a parameterless constructor, or the whole load ends with
 							// empty Data.
 							T row = typeof(T).GetConstructor(Type.EmptyTypes).Invoke(new object[0]) as T;
-							bool flag = false;
+							bool anyValueSet = false;
 							foreach (FieldInfo currentField in fields)
-								for (int i2 = 0; i2 < rows[i].Count && i2 < rows[index].Count; i2++)
+								for (int column = 0; column < rows[i].Count && column < rows[headerIndex].Count; column++)
 								{
-									if (rows[index][i2] == currentField.Name)
+									if (rows[headerIndex][column] == currentField.Name)
 									{
 										try
 										{
 											if (currentField.FieldType.IsEnum)
-												currentField.SetValue(row, Enum.Parse(currentField.FieldType, rows[i][i2]));
+												currentField.SetValue(row, Enum.Parse(currentField.FieldType, rows[i][column]));
 											else
 											{
-												string value = rows[i][i2];
+												string value = rows[i][column];
 												// A comma in a float or double cell becomes a point,
 												// so "1,5" parses as 1.5 under the invariant
 												// culture.
@@ -135,15 +134,15 @@ public static class Sheet<T> where T : class
 											// A row is kept only if some non-string field was set,
 											// or some string field got a non-empty value. Blank
 											// lines therefore yield no record.
-											if (currentField.FieldType != typeof(string) || !string.IsNullOrEmpty(rows[i][i2]))
-												flag = true;
+											if (currentField.FieldType != typeof(string) || !string.IsNullOrEmpty(rows[i][column]))
+												anyValueSet = true;
 										}
 										catch (Exception e) { }
 										break;
 									}
 								}
 
-							if (flag)
+							if (anyValueSet)
 								tempData.Add(row);
 						}
 			}

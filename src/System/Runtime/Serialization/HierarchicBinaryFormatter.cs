@@ -12,7 +12,6 @@ using System.Text;
 using UnityEngine;
 
 #pragma warning disable CS0618 // Type or member is obsolete
-#pragma warning disable CS0253 // Possible unintended reference comparison. Did you forget 'as bool'?
 
 namespace System.Runtime.Serialization
 {
@@ -42,6 +41,9 @@ namespace System.Runtime.Serialization.Formatters.Binary
 		public ISurrogateSelector SurrogateSelector { get { return null; } set { } }
 
 		private readonly Converter<object, object> IdProvider;
+
+		private const string NullMarker = "\0";
+		private const string ReferenceMarker = "\u0001";
 
 		public HierarchicBinaryFormatter() : this(null)
 		{
@@ -76,11 +78,9 @@ namespace System.Runtime.Serialization.Formatters.Binary
 		{
 			try
 			{
-				bool locationUndeclared = true;
+				bool writeContents = true;
 				if (obj == null)
-					WriteBytes(stream, Encoding.UTF8.GetString(new byte[1]{
-						0
-					}, 0, 1));
+					WriteBytes(stream, NullMarker);
 				else
 				{
 					// Reference types other than string get marker 1 and an id. An object seen
@@ -94,20 +94,18 @@ namespace System.Runtime.Serialization.Formatters.Binary
 								ids.Add(obj, id);
 
 						if (id != null)
-							locationUndeclared = false;
+							writeContents = false;
 						else
 							ids.Add(obj, id = nextId++);
 
-						WriteBytes(stream, Encoding.UTF8.GetString(new byte[1]{
-							1
-						}, 0, 1));
+						WriteBytes(stream, ReferenceMarker);
 
 						// The id is itself written as an object, an int unless idProvider supplied
 						// something else.
 						SerializeObject(stream, id, ids, ref nextId, idProvider, defaultSerializationAttributes);
 					}
 
-					if (locationUndeclared)
+					if (writeContents)
 					{
 						WriteBytes(stream, obj.GetType().Assembly.FullName);
 						WriteBytes(stream, obj.GetType().FullName);
@@ -124,12 +122,12 @@ namespace System.Runtime.Serialization.Formatters.Binary
 							// fall through to member-by-member writing.
 							if (!obj.GetType().IsValueType || !WriteBytes(stream, obj))
 							{
-								if (obj is IList)
+								if (obj is IList list)
 								{
 									// Lists write a count and then each element. Reading rebuilds
 									// arrays by index and other lists through IList.Add.
-									WriteBytes(stream, ((IList)obj).Count);
-									foreach (object value in ((IList)obj))
+									WriteBytes(stream, list.Count);
+									foreach (object value in list)
 										SerializeObject(stream, value, ids, ref nextId, idProvider, defaultSerializationAttributes);
 								}
 								else
@@ -156,18 +154,18 @@ namespace System.Runtime.Serialization.Formatters.Binary
 												for (int i = 0; i < defaultSerializationAttributes.Length; i++)
 													customAttributes[i] = new SerializationAttributeAttribute(defaultSerializationAttributes[i]);
 											}
-											foreach (BindingFlags specialMemberScope in customAttributes.Length > 0
+											foreach (BindingFlags visibility in customAttributes.Length > 0
 												? new BindingFlags[] { BindingFlags.Public, BindingFlags.NonPublic }
 												: new BindingFlags[] { BindingFlags.Public })
 											{
-												MemberInfo[] myInformation = current.FindMembers(MemberTypes.Field | MemberTypes.Property, BindingFlags.Instance | BindingFlags.DeclaredOnly | specialMemberScope, null, null);
-												foreach (MemberInfo fi in myInformation)
-													if (!(fi is PropertyInfo) || ((PropertyInfo)fi).CanRead && ((PropertyInfo)fi).CanWrite)
+												MemberInfo[] declaredMembers = current.FindMembers(MemberTypes.Field | MemberTypes.Property, BindingFlags.Instance | BindingFlags.DeclaredOnly | visibility, null, null);
+												foreach (MemberInfo member in declaredMembers)
+													if (!(member is PropertyInfo property) || property.CanRead && property.CanWrite)
 													{
 														bool skip = customAttributes.Length > 0;
 														if (skip)
-															foreach (object objAttribute in customAttributes)
-																if (((SerializationAttributeAttribute)objAttribute).SerializationAttribute != null && fi.GetCustomAttributes(((SerializationAttributeAttribute)objAttribute).SerializationAttribute, false).Length > 0)
+															foreach (SerializationAttributeAttribute attribute in customAttributes)
+																if (attribute.SerializationAttribute != null && member.GetCustomAttributes(attribute.SerializationAttribute, false).Length > 0)
 																{
 																	skip = false;
 																	break;
@@ -176,23 +174,21 @@ namespace System.Runtime.Serialization.Formatters.Binary
 														if (!skip)
 														{
 															MemoryStream bytes = new MemoryStream();
-															MemberInfo[] m = obj.GetType().GetMember(fi.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+															MemberInfo[] runtimeMembers = obj.GetType().GetMember(member.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 															// If the runtime type cannot resolve the member by
 															// name, marker 1 and the declaring type are written
 															// once before it. The reader then switches to that
 															// type for lookups.
-															if (!assemblyTypeWritten && (m.Length == 0 || (m[0] is PropertyInfo && !((PropertyInfo)m[0]).CanWrite)))
+															if (!assemblyTypeWritten && (runtimeMembers.Length == 0 || (runtimeMembers[0] is PropertyInfo runtimeProperty && !runtimeProperty.CanWrite)))
 															{
 																assemblyTypeWritten = true;
-																WriteBytes(bytes, Encoding.UTF8.GetString(new byte[1]{
-																	1
-																}, 0, 1));
+																WriteBytes(bytes, ReferenceMarker);
 																WriteBytes(bytes, current.Assembly.FullName);
 																WriteBytes(bytes, current.FullName);
 															}
 
-															WriteBytes(bytes, fi.Name);
-															fields.Add(new KeyValuePair<MemberInfo, byte[]>(fi, bytes.ToArray()));
+															WriteBytes(bytes, member.Name);
+															fields.Add(new KeyValuePair<MemberInfo, byte[]>(member, bytes.ToArray()));
 														}
 													}
 											}
@@ -200,18 +196,16 @@ namespace System.Runtime.Serialization.Formatters.Binary
 										serializedMembers = fields.AsReadOnly();
 										cachedMemberInfos[obj.GetType()] = serializedMembers;
 									}
-									foreach (KeyValuePair<MemberInfo, byte[]> p in serializedMembers)
+									foreach (KeyValuePair<MemberInfo, byte[]> entry in serializedMembers)
 									{
-										MemberInfo mi = p.Key;
-										byte[] bytes = p.Value;
+										MemberInfo member = entry.Key;
+										byte[] bytes = entry.Value;
 										stream.Write(bytes, 0, bytes.Length);
-										object value = mi.MemberType == MemberTypes.Field ? ((FieldInfo)mi).GetValue(obj) : ((PropertyInfo)mi).GetValue(obj, null);
+										object value = member.MemberType == MemberTypes.Field ? ((FieldInfo)member).GetValue(obj) : ((PropertyInfo)member).GetValue(obj, null);
 										SerializeObject(stream, value, ids, ref nextId, idProvider, defaultSerializationAttributes);
 									}
 									// A marker 0 ends the member list.
-									WriteBytes(stream, Encoding.UTF8.GetString(new byte[1]{
-										0
-									}, 0, 1));
+									WriteBytes(stream, NullMarker);
 								}
 							}
 						}
@@ -247,16 +241,12 @@ namespace System.Runtime.Serialization.Formatters.Binary
 			try
 			{
 				assemblyName = (string)ReadBytes(stream, typeof(string));
-				if (assemblyName == Encoding.UTF8.GetString(new byte[1]{
-					0
-				}, 0, 1))
+				if (assemblyName == NullMarker)
 					o = null;
 				else
 				{
 					object id = null;
-					if (assemblyName == Encoding.UTF8.GetString(new byte[1]{
-						1
-					}, 0, 1))
+					if (assemblyName == ReferenceMarker)
 					{
 						id = DeserializeObject(stream, ids, idProvider, binder, null);
 						try
@@ -274,10 +264,10 @@ namespace System.Runtime.Serialization.Formatters.Binary
 						typeName = (string)ReadBytes(stream, typeof(string));
 						Type type = LoadType(binder, assemblyName, typeName);
 						if (type == typeof(string))
-							o = (string)ReadBytes(stream, typeof(string));
+							o = ReadBytes(stream, typeof(string));
 						else if (type == typeof(byte[]))
 						{
-							o = (byte[])ReadBytes(stream, typeof(byte[]));
+							o = ReadBytes(stream, typeof(byte[]));
 							if (id != null)
 								ids.Add(id, o);
 						}
@@ -294,43 +284,39 @@ namespace System.Runtime.Serialization.Formatters.Binary
 							if (id != null)
 								ids.Add(id, o);
 
-							if (o is IList)
+							if (o is IList list)
 							{
 								if (!type.IsArray)
 									count = (int)ReadBytes(stream, typeof(int));
 								for (int i = 0; i < count; i++)
 									if (type.IsArray)
-										((IList)o)[i] = DeserializeObject(stream, ids, idProvider, binder, null);
+										list[i] = DeserializeObject(stream, ids, idProvider, binder, null);
 									else
-										((IList)o).Add(DeserializeObject(stream, ids, idProvider, binder, null));
+										list.Add(DeserializeObject(stream, ids, idProvider, binder, null));
 							}
 							else
 							{
 								string name = (string)ReadBytes(stream, typeof(string));
-								while (!(name == Encoding.UTF8.GetString(new byte[1]{
-									0
-								}, 0, 1)))
+								while (name != NullMarker)
 								{
-									if (name == Encoding.UTF8.GetString(new byte[1]{
-										1
-									}, 0, 1))
+									if (name == ReferenceMarker)
 									{
 										assemblyName = (string)ReadBytes(stream, typeof(string));
 										typeName = (string)ReadBytes(stream, typeof(string));
 										type = LoadType(binder, assemblyName, typeName);
 										name = (string)ReadBytes(stream, typeof(string));
 									}
-									MemberInfo mi = type.GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0];
+									MemberInfo member = type.GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0];
 									object value = DeserializeObject(stream, ids, idProvider, binder, null);
 									// A DeserializationException from the id provider marks a
 									// value to skip, which leaves the member unchanged.
 									if (!(value is DeserializationException))
 										try
 										{
-											if (mi.MemberType == MemberTypes.Field)
-												((FieldInfo)mi).SetValue(o, value);
+											if (member.MemberType == MemberTypes.Field)
+												((FieldInfo)member).SetValue(o, value);
 											else
-												((PropertyInfo)mi).SetValue(o, value, null);
+												((PropertyInfo)member).SetValue(o, value, null);
 										}
 										catch (ArgumentException e) { }
 									name = (string)ReadBytes(stream, typeof(string));
@@ -418,7 +404,7 @@ namespace System.Runtime.Serialization.Formatters.Binary
 			if (bytes != null)
 				stream.Write(bytes, 0, bytes.Length);
 
-			return !(bytes == null);
+			return bytes != null;
 		}
 
 		/// <summary>
