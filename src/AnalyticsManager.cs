@@ -27,7 +27,7 @@ public class AnalyticsManager : MonoBehaviour
 
     private const string GOOGLE_BETA_PREFIX = "GB_";
 
-    // Purchase-related Analystics Event Data Structures
+    // Purchase-related Analytics Event Data Structures
     public class ItemTransactionInfo
     {
         public CurrencyType CurrencyType { get; set; }
@@ -271,14 +271,11 @@ public class AnalyticsManager : MonoBehaviour
     /// </summary>
     static string GetDDNAEventName(string strEventName)
     {
-        string newEventName = string.Copy(strEventName);
-
         //Change 1st letter to lower case
-        char[] letters = newEventName.ToCharArray();
+        char[] letters = strEventName.ToCharArray();
         letters[0] = char.ToLower(letters[0]);
-        newEventName = new string(letters);
 
-        return newEventName;
+        return new string(letters);
     }
 
     public static void RegisterEndMissionEvent(string missionID, MissionResultData missionResult, 
@@ -607,9 +604,9 @@ public class AnalyticsManager : MonoBehaviour
         {
             strEventType = "newUserFlow";
 
-            GameEvent nufEvnet = new GameEvent(strEventType);
-            nufEvnet = nufEvnet.AddParam("step", nufIndex);
-            DDNA.Instance.RecordEvent(nufEvnet);
+            GameEvent nufEvent = new GameEvent(strEventType);
+            nufEvent = nufEvent.AddParam("step", nufIndex);
+            DDNA.Instance.RecordEvent(nufEvent);
         }
     }
 
@@ -636,9 +633,9 @@ public class AnalyticsManager : MonoBehaviour
         {
             strEventType = "storyBoard";
 
-            GameEvent nufEvnet = new GameEvent(strEventType);
-            nufEvnet = nufEvnet.AddParam("entered", 1);
-            DDNA.Instance.RecordEvent(nufEvnet);
+            GameEvent storyBoardEvent = new GameEvent(strEventType);
+            storyBoardEvent = storyBoardEvent.AddParam("entered", 1);
+            DDNA.Instance.RecordEvent(storyBoardEvent);
         }
     }
 
@@ -721,12 +718,12 @@ public class AnalyticsManager : MonoBehaviour
 
         if ( _bDeltaDNAEnabled )
         {
-            GameEvent itemPurchaseEvent = new GameEvent(strEventType);
-            itemPurchaseEvent = AddUserInfoParams(itemPurchaseEvent);
-            itemPurchaseEvent.AddParam("nextLevel", level);
+            GameEvent levelUpEvent = new GameEvent(strEventType);
+            levelUpEvent = AddUserInfoParams(levelUpEvent);
+            levelUpEvent.AddParam("nextLevel", level);
             // For example, level 7 gives "level7".
-            itemPurchaseEvent.AddParam("levelUpName", "level" + level.ToString());
-            DDNA.Instance.RecordEvent(itemPurchaseEvent);
+            levelUpEvent.AddParam("levelUpName", "level" + level.ToString());
+            DDNA.Instance.RecordEvent(levelUpEvent);
         }
     }
 
@@ -875,12 +872,12 @@ public class AnalyticsManager : MonoBehaviour
         return res;
     }
 
-    private static GameEvent AddInAppPurchaseParams(GameEvent eventParams, string strIdentifier, string strTransactinId, string strReceipt,
+    private static GameEvent AddInAppPurchaseParams(GameEvent eventParams, string strIdentifier, string strTransactionId, string strReceipt,
         string strPlatform, string strCurrencyType, int iCurrencyAmount, string strCurrencyCode, int iRealCashInCents)
     {
         GameEvent res = eventParams
         .AddParam("productID", strIdentifier)
-        .AddParam("transactionID", strTransactinId)
+        .AddParam("transactionID", strTransactionId)
         .AddParam("transactionReceipt", strReceipt)
         .AddParam("transactionType", "PURCHASE")
         .AddParam("transactionName", "Buying HardCurrency")
@@ -893,8 +890,7 @@ public class AnalyticsManager : MonoBehaviour
 
     private static GameEvent AddItemPurchaseParams(GameEvent eventParams)
     {
-        GameEvent res = eventParams;
-        return res;
+        return eventParams;
     }
 
 

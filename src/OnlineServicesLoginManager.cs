@@ -36,11 +36,7 @@ public class OnlineServicesLoginManager
 
     private void _CreateNewGamedoniaUser(Action<UserContainer> callback)
     {       
-        UserContainer user;
-
-        string strSocialID = null;
-
-        user = new UserContainer();
+        UserContainer user = new UserContainer();
 
         GDUser userGamedonia = new GDUser();
         Credentials credentials = new Credentials();
@@ -523,9 +519,9 @@ public class OnlineServicesLoginManager
                         callback(false);
                         return;
                     }
-                    OnlineServicesManager.OnlineServicesManagerInstance.GetLatestProfileFromServer((bool s) =>
+                    OnlineServicesManager.OnlineServicesManagerInstance.GetLatestProfileFromServer((bool bRefreshed) =>
                         {
-                            if (s == false)
+                            if (bRefreshed == false)
                             {
                                 callback(false);
                                 return;
@@ -535,7 +531,6 @@ public class OnlineServicesLoginManager
                                 profile.deepLinks = new List<object>();
 
                             profile.deepLinks.Add(dLinkID);
-                            List<object> test = GlobalAppData.GlobalAppDataInstance.gameDataHandler.PlayerProfile.deepLinks;
                             OnlineServicesManager.OnlineServicesManagerInstance.UpdateLocalProfileToServer((bool updated) => { callback(updated); });
 
                         });
@@ -587,11 +582,11 @@ public class OnlineServicesLoginManager
             {
                 if (bSuccess == true)
                 {
-                    GameVersionData gameversionData = null;
+                    GameVersionData gameVersionData = null;
                     if (data != null)
                     {
                         Dictionary<string, object> versionData = data as Dictionary<string, object>;
-                        gameversionData = OnlineServicesManager.DictionaryToObject<GameVersionData>(versionData); 
+                        gameVersionData = OnlineServicesManager.DictionaryToObject<GameVersionData>(versionData); 
                     }
                     else
                     {
@@ -600,7 +595,7 @@ public class OnlineServicesLoginManager
 
                     if (callback != null)
                     {
-                        callback(bSuccess, gameversionData);
+                        callback(bSuccess, gameVersionData);
                     }
                 }else{
                     callback(false, null);

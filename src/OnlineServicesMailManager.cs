@@ -13,7 +13,7 @@ public class OnlineServicesMailManager
             if(bOnline == true)
             {  
                 var param= new Bundle(1){{ "Func", "GetMail" }};
-                if(!System.String.IsNullOrEmpty(mailType))
+                if(!string.IsNullOrEmpty(mailType))
                 {
                     param.Add("type", mailType);
                 }
@@ -21,7 +21,7 @@ public class OnlineServicesMailManager
                 {
                     if(bSuccess==true)
                     {
-                        List<T> MailList = new List<T>();
+                        List<T> mailList = new List<T>();
                         List mailsDictList = data as List;
                         if(mailsDictList!=null)
                         {                            
@@ -29,10 +29,10 @@ public class OnlineServicesMailManager
                             {
                                 Dictionary<string,object> mailObjectData= mailData as Dictionary<string,object>;
                                 T mailParsedData = OnlineServicesManager.DictionaryToObject<T>(mailObjectData);
-                                MailList.Add(mailParsedData);
+                                mailList.Add(mailParsedData);
                             }
                         }
-                        callback(true,MailList);
+                        callback(true,mailList);
                     }
                     else if(callback != null)
                     {

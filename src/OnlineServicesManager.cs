@@ -99,12 +99,11 @@ public class OnlineServicesManager : MonoBehaviour {
     public void UpdateLocalProfileToServer(Action<bool> updateCompleteCallback) {
         IsOnline((bool bOnline) => {
             if (bOnline) {
-                Dictionary<string, object> dictToUse = new Dictionary<string, object>();
-                PlayerProfileData userProfle = GlobalAppData.GlobalAppDataInstance.gameDataHandler.PlayerProfile;
+                PlayerProfileData userProfile = GlobalAppData.GlobalAppDataInstance.gameDataHandler.PlayerProfile;
                 // maxFuel is refreshed on the profile object before serialising so the server
                 // receives the current cap, not the last cached one.
-                userProfle.maxFuel = GlobalAppData.GlobalAppDataInstance.GetMaxFuel();
-                dictToUse = OnlineServicesManager.ObjectToDictionary(userProfle);
+                userProfile.maxFuel = GlobalAppData.GlobalAppDataInstance.GetMaxFuel();
+                Dictionary<string, object> dictToUse = ObjectToDictionary(userProfile);
                 GamedoniaUsers.UpdateUser(dictToUse, (bool success) => {
                     if (success) {
                         // The local handler is notified only after the server accepted the update,
@@ -176,12 +175,12 @@ public class OnlineServicesManager : MonoBehaviour {
                 GamedoniaScripts.Run("requestloginrewardsdata", null, (bool bSuccess, object data) => {
                     if (bSuccess) {
                         Dictionary<string, object> rewardData = data as Dictionary<string, object>;
-                        int srvLC;
-                        // A missing key throws; a value that does not parse leaves srvLC at 0
+                        int serverLoginCount;
+                        // A missing key throws; a value that does not parse leaves the count at 0
                         // rather than failing.
-                        int.TryParse(rewardData["loginCount"].ToString(), out srvLC);
+                        int.TryParse(rewardData["loginCount"].ToString(), out serverLoginCount);
                         LoginRewardsData loginReward = new LoginRewardsData();
-                        loginReward.loginCount = (int)srvLC;
+                        loginReward.loginCount = serverLoginCount;
                         loginReward.rewardsCollected = rewardData["rewardsCollected"] as List<object>;
                         loginReward.loginRewards = rewardData["loginRewards"] as List<object>;
                         GlobalAppData.GlobalAppDataInstance.DailyLoginRewardData = loginReward;
@@ -261,15 +260,15 @@ public class OnlineServicesManager : MonoBehaviour {
 
                         List<TimedReward> rewards = new List<TimedReward>();
                         foreach (object obj in rewardsData) {
-                            Dictionary<string, object> rewardDat = obj as Dictionary<string, object>;
+                            Dictionary<string, object> rewardEntry = obj as Dictionary<string, object>;
                             TimedReward item = new TimedReward();
-                            item.index = Convert.ToInt32(rewardDat["index"]);
-                            item.ID = rewardDat["ID"].ToString();
+                            item.index = Convert.ToInt32(rewardEntry["index"]);
+                            item.ID = rewardEntry["ID"].ToString();
                             // TryParse writes 0 into value on failure, so a bad Amount or Time
                             // becomes 0 instead of keeping the previous reward's value.
-                            int.TryParse(rewardDat["Amount"].ToString(), out value);
+                            int.TryParse(rewardEntry["Amount"].ToString(), out value);
                             item.Amount = value;
-                            int.TryParse(rewardDat["Time"].ToString(), out value);
+                            int.TryParse(rewardEntry["Time"].ToString(), out value);
                             item.Time = value;
                             rewards.Add(item);
 
@@ -277,8 +276,8 @@ public class OnlineServicesManager : MonoBehaviour {
                         // Rewards are stored ordered by index regardless of the order the server
                         // returns them, so list position can be used as the reward index.
                         var sortedRewards = rewards.OrderBy((TimedReward a) => { return a.index; });
-                        foreach (TimedReward treward in sortedRewards) {
-                            timeRewards.rewards.Add(treward);
+                        foreach (TimedReward timedReward in sortedRewards) {
+                            timeRewards.rewards.Add(timedReward);
                         }
 
                         GlobalAppData.GlobalAppDataInstance.TimedRewards = timeRewards;
@@ -334,17 +333,17 @@ public class OnlineServicesManager : MonoBehaviour {
     public void RequestDailyMissionsData(Action<bool> callback) {
         IsOnline((bool bOnline) => {
             if (bOnline) {
-                int Missions = GlobalAppData.GlobalAppDataInstance.GetNumberOfDailyMissions();
+                int numberOfMissions = GlobalAppData.GlobalAppDataInstance.GetNumberOfDailyMissions();
                 // With no missions configured the server is not called and the request counts as a
                 // success.
-                if (Missions == 0) {
+                if (numberOfMissions == 0) {
                     if (callback != null)
                         callback(true);
                 
                     return;
                 }
                 Dictionary<string, object> parameters = new Dictionary<string, object> {
-                    {"numberOfMissions", Missions}
+                    {"numberOfMissions", numberOfMissions}
                 };
                 GamedoniaScripts.Run("requestdailymissions", parameters, (bool success, object data) => {
                     if (success) {
@@ -386,11 +385,11 @@ public class OnlineServicesManager : MonoBehaviour {
             if (bOnline) {
                 // The boost crosses the wire as an integer percentage, e.g. 1.25f becomes 125 and
                 // 0.005f rounds to 0 (Mathf.RoundToInt rounds halves to even).
-                int intValue = Mathf.RoundToInt(scBoost * 100);
+                int scBoostPercent = Mathf.RoundToInt(scBoost * 100);
 
                 Dictionary<string, object> parameters = new Dictionary<string, object> {
                     {"lootTableID", lootTableID},
-                    {"scBoost", intValue}
+                    {"scBoost", scBoostPercent}
                 };
                 GamedoniaScripts.Run("requestlootitem", parameters, (bool success, object data) => {
                     if (success) {
@@ -402,10 +401,10 @@ public class OnlineServicesManager : MonoBehaviour {
                                 if (callback != null) {
                                     // Item IDs and amount come from the loot script's response,
                                     // not from the refreshed profile.
-                                    Dictionary<string, object> method = data as Dictionary<string, object>;
-                                    string[] ids = GlobalAppData.GlobalAppDataInstance.gameDataHandler.convertObjectToStringArray(method["itemID"].ToString());
+                                    Dictionary<string, object> lootResult = data as Dictionary<string, object>;
+                                    string[] ids = GlobalAppData.GlobalAppDataInstance.gameDataHandler.convertObjectToStringArray(lootResult["itemID"].ToString());
                                     int amount = 0;
-                                    int.TryParse(method["amount"].ToString(), out amount);
+                                    int.TryParse(lootResult["amount"].ToString(), out amount);
                                     callback(true, ids, amount);
                                 }
                             }

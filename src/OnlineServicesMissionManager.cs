@@ -53,7 +53,7 @@ public class OnlineServicesMissionManager
 
                 GamedoniaScripts.Run("missionsystem", data, delegate (bool bSuccess, object rst) {
                     List<AICommanderData> commanders = new List<AICommanderData>();
-                    AICommanderData commandData = null;
+                    AICommanderData commanderData = null;
 
                     if (bSuccess)
                     {
@@ -62,11 +62,11 @@ public class OnlineServicesMissionManager
                             List<object> aryData = rst as List<object>;
                             if (aryData != null)
                             {
-                                foreach (var objCommender in aryData)
+                                foreach (var objCommander in aryData)
                                 {
                                     // Convert to AICommanderData
-                                    commandData = OnlineServicesManager.DictionaryToObject<AICommanderData>(objCommender as Dictionary<string, object>);
-                                    commanders.Add(commandData);
+                                    commanderData = OnlineServicesManager.DictionaryToObject<AICommanderData>(objCommander as Dictionary<string, object>);
+                                    commanders.Add(commanderData);
                                 }
                             }
 
@@ -100,11 +100,11 @@ public class OnlineServicesMissionManager
         {
             if (bOnline)
             {
-                Dictionary<string, object> OAdataToGD = new Dictionary<string, object>();
-                OAdataToGD["Func"] = "SendAICommanderCombatResult";
-                OAdataToGD["isWin"] = bIsWin;
+                Dictionary<string, object> dict = new Dictionary<string, object>();
+                dict["Func"] = "SendAICommanderCombatResult";
+                dict["isWin"] = bIsWin;
 
-                GamedoniaScripts.Run("missionsystem", OAdataToGD, delegate (bool bSuccess, object rst)
+                GamedoniaScripts.Run("missionsystem", dict, delegate (bool bSuccess, object rst)
                 {
 
                     callback(bSuccess);
@@ -135,10 +135,10 @@ public class OnlineServicesMissionManager
                 GamedoniaScripts.Run("missionsystem", dict, delegate (bool bSuccess, object rst)
                 {
                     Dictionary<string, TerritoryRewardData> territoryRewards = new Dictionary<string, TerritoryRewardData>();
-                    Dictionary<string, object> aryData = rst as Dictionary<string, object>;
-                    if (aryData != null)
+                    Dictionary<string, object> dicRewards = rst as Dictionary<string, object>;
+                    if (dicRewards != null)
                     {
-                        foreach (KeyValuePair<string, object> obj in aryData)
+                        foreach (KeyValuePair<string, object> obj in dicRewards)
                         {
                             // Convert to TerritoryRewardData
                             TerritoryRewardData data = OnlineServicesManager.DictionaryToObject<TerritoryRewardData>(obj.Value as Dictionary<string, object>);
@@ -210,32 +210,31 @@ public class OnlineServicesMissionManager
 
     private static List<MissionStoryData> ConvertToMissionStoryList( object data)
     {
-        List<object> aryStorys = data as List<object>;
-        List<MissionStoryData> missionStroyDatas = null;
+        List<object> aryStories = data as List<object>;
+        List<MissionStoryData> missionStoryDatas = null;
 
-        if (aryStorys != null && aryStorys.Count > 0)
+        if (aryStories != null && aryStories.Count > 0)
         {
-            missionStroyDatas = new List<MissionStoryData>();
-            foreach ( var objStory in aryStorys)
+            missionStoryDatas = new List<MissionStoryData>();
+            foreach ( var objStory in aryStories)
             {
                 Dictionary<string, object> dicStoryConfig = objStory as Dictionary<string, object>;
                 MissionStoryData missionStoryData = OnlineServicesManager.DictionaryToObject<MissionStoryData>(dicStoryConfig);
                 if (missionStoryData != null)
                 {
                     StoryConfig storyConfig = null;
-                    string strIDStoryID = null;
                     Dictionary<string, StoryConfig> storyConfigTable = GlobalAppData.GlobalAppDataInstance.gameDataHandler.storyConfigTable;
                     if (storyConfigTable.TryGetValue(missionStoryData.storyId, out storyConfig))
                     {
                         missionStoryData.chatterText_Eng = StratoUtility.GetString(storyConfig.stringID);
-                        missionStroyDatas.Add(missionStoryData);
+                        missionStoryDatas.Add(missionStoryData);
                     }
 
                 }
             }
         }
 
-        return missionStroyDatas;
+        return missionStoryDatas;
     }
 
     // Logic
@@ -270,13 +269,13 @@ public class OnlineServicesMissionManager
                 {
                     if (bSuccess)
                     {
-                        List<MissionStoryData> missionStroyDatas = null;
+                        List<MissionStoryData> missionStoryDatas = null;
                         if (rst != null)
                         {
-                            missionStroyDatas = ConvertToMissionStoryList(rst);
+                            missionStoryDatas = ConvertToMissionStoryList(rst);
                         }
 
-                        callback(true, missionStroyDatas);
+                        callback(true, missionStoryDatas);
                     }
                     else
                     {
@@ -318,8 +317,8 @@ public class OnlineServicesMissionManager
 
                 GamedoniaScripts.Run("storysystem", dict, delegate (bool bSuccess, object rst)
                 {
-                    List<MissionStoryData> missionStroyDatas = ConvertToMissionStoryList(rst);
-                    callback(bSuccess, missionStroyDatas);
+                    List<MissionStoryData> missionStoryDatas = ConvertToMissionStoryList(rst);
+                    callback(bSuccess, missionStoryDatas);
                 });
             }
             else
@@ -355,8 +354,8 @@ public class OnlineServicesMissionManager
 
                 GamedoniaScripts.Run("storysystem", dict, delegate (bool bSuccess, object rst)
                 {
-                    List<MissionStoryData> missionStroyDatas = ConvertToMissionStoryList(rst);
-                    callback(bSuccess, missionStroyDatas);
+                    List<MissionStoryData> missionStoryDatas = ConvertToMissionStoryList(rst);
+                    callback(bSuccess, missionStoryDatas);
                 });
             }
             else

@@ -40,17 +40,17 @@ public class OnlineServicesMultiplayManager
                             MultiplayerEventData eventInfo = OnlineServicesManager.DictionaryToObject<MultiplayerEventData>(obj);
                             if (obj.ContainsKey("opponents")) {
                                 var opponents = obj["opponents"] as List<object>;
-                                foreach (var operSingle in opponents) {
-                                    var oppData = operSingle as Dictionary<string, object>;
+                                foreach (var opponentEntry in opponents) {
+                                    var oppData = opponentEntry as Dictionary<string, object>;
                                     LeagueOpponentData opponent = ParseOpponentData(oppData);
                                     opponent.groupId = eventInfo.groupId;
                                     eventInfo.opponents.Add(opponent);
                                 }
                             }
                             if (obj.ContainsKey("leaderboardList")) {
-                                var opponents = obj["leaderboardList"] as List<object>;
-                                foreach (var operSingle in opponents) {
-                                    LeaderboardUserData leaderboardData = OnlineServicesManager.DictionaryToObject<LeaderboardUserData>(operSingle as Dictionary<string, object>);
+                                var leaderboardList = obj["leaderboardList"] as List<object>;
+                                foreach (var leaderboardEntry in leaderboardList) {
+                                    LeaderboardUserData leaderboardData = OnlineServicesManager.DictionaryToObject<LeaderboardUserData>(leaderboardEntry as Dictionary<string, object>);
                                     eventInfo.leaderboard.Add(leaderboardData);
                                 }
                                 eventInfo.leaderboard = eventInfo.leaderboard.OrderByDescending(o => o.elo).ToList();
