@@ -115,21 +115,21 @@ public class Damage_Manager_AI : MonoBehaviour {
 
 		// Child effects are sorted by object name, so renaming them in the prefab silently drops
 		// them from these lists.
-		ParticleSystem[] components1 = gameObject.GetComponentsInChildren<ParticleSystem>();
-		for(int i = 0; i < components1.Length; i++) {
-			switch (components1[i].name) {
+		ParticleSystem[] particleSystems = gameObject.GetComponentsInChildren<ParticleSystem>();
+		for(int i = 0; i < particleSystems.Length; i++) {
+			switch (particleSystems[i].name) {
 				case "P_FX_Ricochet":
-					components1[i].Stop();
-					hitSparks.Add(components1[i]);
+					particleSystems[i].Stop();
+					hitSparks.Add(particleSystems[i]);
 					break;
 				case "FX_SmokeTrail":
-					components1[i].Stop();
-					smokeTrail = components1[i];
+					particleSystems[i].Stop();
+					smokeTrail = particleSystems[i];
 					break;
 				case "DeathSmoke":
 				case "FX_Explosion":
-					components1[i].Stop();
-					explosions.Add(components1[i]);
+					particleSystems[i].Stop();
+					explosions.Add(particleSystems[i]);
 					break;
 			}
 		}
@@ -189,7 +189,7 @@ public class Damage_Manager_AI : MonoBehaviour {
 		yield return new WaitForSeconds(seconds);
 		toggleExplosion.startExplosion ();
 		if (smokeTrail != null) {
-			smokeTrail.GetComponent<ParticleSystem>().Stop();
+			smokeTrail.Stop();
 		}
 		
 		foreach (TrailRenderer contrail in contrails) {
@@ -330,12 +330,12 @@ public class Damage_Manager_AI : MonoBehaviour {
 	}
 
 	private void processCombo(float damageToArmour, float damageToHealth) {
-		float fceTotal = (damageToArmour + damageToHealth);
-		if (fceTotal > 0) {
-			ComboController comController 
+		float totalDamage = (damageToArmour + damageToHealth);
+		if (totalDamage > 0) {
+			ComboController comboController 
 				= FactionExtension.Get<ComboController>(GetTargetFaction());
-			if (comController) {
-				comController.DecreaseComboEnergy (fceTotal);
+			if (comboController) {
+				comboController.DecreaseComboEnergy (totalDamage);
 			}
 		}
 	}
@@ -352,8 +352,7 @@ public class Damage_Manager_AI : MonoBehaviour {
 		// Over-time effects start from the raw amount, before the multiplier and crits are
 		// applied.
 		if (amount > 0 && (weaponAbility is PassiveAbilityOverTime)) {
-			PassiveAbilityOverTime paotWeaponAbility = (PassiveAbilityOverTime)weaponAbility;
-			paotWeaponAbility.EffectStart (amount); 
+			((PassiveAbilityOverTime)weaponAbility).EffectStart (amount);
 		}
 
 		amount *= GetDamageMultiplier (activePlaneAttackAbility); // used for outgoing damage 
@@ -414,25 +413,24 @@ public class Damage_Manager_AI : MonoBehaviour {
 		Health = Mathf.Max (Health, Mathf.Min (fHealthPrev, fKeepMinHealthFraction * MaxHealth));
 
 		fReceivedDamage = fHealthPrev - Health;
-		float fnDamage = fReceivedDamage;
 		if (fReceivedDamage > 0) {
 			TotalDamageTaken += fReceivedDamage;
 		}
 
-		int n = UnityEngine.Random.Range (0, hitSparks.Count);
+		int sparkIndex = UnityEngine.Random.Range (0, hitSparks.Count);
 		// Throws if no ricochet children were found, because Range(0,0) returns 0.
-		hitSparks [n].GetComponent<ParticleSystem> ().Play ();
+		hitSparks [sparkIndex].Play ();
 
 		// Gun hit feedback depends on the player's active weapon, even when the player is the one
 		// being hit.
-		Weapon_Manager weapon_Manager = FactionExtension.Get<Weapon_Manager>(Faction.Player).getActiveWeapon();
-		if (weapon_Manager is Weapon_Manager_Gun) {
+		Weapon_Manager activeWeapon = FactionExtension.Get<Weapon_Manager>(Faction.Player).getActiveWeapon();
+		if (activeWeapon is Weapon_Manager_Gun) {
 			HUDHandler.HUDHandlerInstance.ToggleGunHitDisplay (true);
 		}
 
 		if (Health < (0.5f * MaxHealth)) {
 			if (smokeTrail != null && smokeTrail.isPlaying == false) {
-				smokeTrail.GetComponent<ParticleSystem> ().Play ();
+				smokeTrail.Play ();
 			}
 		}
 
@@ -474,10 +472,8 @@ public class Damage_Manager_AI : MonoBehaviour {
 	/// ignored, and a second coroutine is never started.
 	/// </summary>
 	public void AddDOT(DamageOverTime dot) {
-		DamageOverTime DotInHashMap = null;
 		if (_dotHashMap.ContainsKey(dot.AbilityName)) {
-			DotInHashMap = _dotHashMap[dot.AbilityName];
-			DotInHashMap.EndTime = Time.timeSinceLevelLoad + dot.Duration;
+			_dotHashMap[dot.AbilityName].EndTime = Time.timeSinceLevelLoad + dot.Duration;
 			return;
 		} else {
 			dot.EndTime = Time.timeSinceLevelLoad + dot.Duration;
@@ -506,16 +502,15 @@ public class Damage_Manager_AI : MonoBehaviour {
 		// Stacks the new text 50 below any live text still under y 50. The last match wins, not
 		// the lowest.
 		foreach(WeakReference wr in listDamageText){
-			WeakReference wrClosure = wr;
-			if(wrClosure.IsAlive){
-				GameObject gameObject  = wrClosure.Target as GameObject;
-				if(gameObject != null){
+			if(wr.IsAlive){
+				GameObject textObject = wr.Target as GameObject;
+				if(textObject != null){
 					float textPosLimit = 50;
-					if(gameObject.transform.localPosition.y < textPosLimit){
+					if(textObject.transform.localPosition.y < textPosLimit){
 						yDistance = 50;
 						
 						Vector3 fixedPos = goDamage.transform.localPosition;
-						fixedPos.y = gameObject.transform.localPosition.y - yDistance;
+						fixedPos.y = textObject.transform.localPosition.y - yDistance;
 						goDamage.transform.localPosition = fixedPos;
 					}
 				}

@@ -54,8 +54,8 @@ public class DefensePhaseDeployCounterMeasures : MonoBehaviour
 
 
 	   try {
-           GUI_Crosshair_Position[] gc = FindObjectsOfType<GUI_Crosshair_Position>();
-           foreach (var crosshair in gc) {
+           GUI_Crosshair_Position[] crosshairs = FindObjectsOfType<GUI_Crosshair_Position>();
+           foreach (var crosshair in crosshairs) {
                reticule = crosshair;
                break;
            }
@@ -287,21 +287,21 @@ public class DefensePhaseDeployCounterMeasures : MonoBehaviour
    {
 	   if(Reticules != null)
 	   {
-		System.Collections.Generic.List<Texture> listTemp = new System.Collections.Generic.List<Texture> ();
+		System.Collections.Generic.List<Texture> matchingTextures = new System.Collections.Generic.List<Texture> ();
 		foreach (Texture texture in Reticules) {
             if (texture == null) continue;
 			// Keeps the textures whose name contains "-" plus CounterSize, e.g. "-3", and compacts
 			// the array down to them. If none match, the array is left unchanged.
 			if (texture.name.Contains ("-" + CounterSize)) {
-				listTemp.Add (texture);
+				matchingTextures.Add (texture);
 			}
 		}
 		
- 		if (listTemp.Count > 0) {
+ 		if (matchingTextures.Count > 0) {
 			for (int i = 0; i < Reticules.Length; ++i) {
-				Reticules [i] = (i < listTemp.Count) ? listTemp [i] : null;
+				Reticules [i] = (i < matchingTextures.Count) ? matchingTextures [i] : null;
 			}
-			Array.Resize (ref Reticules, listTemp.Count);
+			Array.Resize (ref Reticules, matchingTextures.Count);
 		}
 	   }
     }
@@ -312,9 +312,9 @@ public class DefensePhaseDeployCounterMeasures : MonoBehaviour
    void UpdateMissileTracker(Vector3 vScreen) {
        if (_xfrmMissileTracker == null) {
            if (HUDHandler.HUDHandlerInstance != null) {
-               var tempTracker = HUDHandler.HUDHandlerInstance.GetMissileTracker();
-               if (tempTracker) {
-                   _xfrmMissileTracker = tempTracker;
+               var missileTracker = HUDHandler.HUDHandlerInstance.GetMissileTracker();
+               if (missileTracker) {
+                   _xfrmMissileTracker = missileTracker;
                }
            }
            RestructureTrackers();

@@ -12,7 +12,7 @@ public class Follow : MonoBehaviour
 
 	private void Start()
 	{
-		this.front = GameObject.FindWithTag("PlayerPlaneSocket").transform;
+		front = GameObject.FindWithTag("PlayerPlaneSocket").transform;
 	}
 
 	/// <summary>
@@ -20,6 +20,6 @@ public class Follow : MonoBehaviour
 	/// </summary>
 	private void LateUpdate()
 	{
-		base.transform.position = Vector3.Lerp(this.front.position, this.back.position, this.ratio);
+		transform.position = Vector3.Lerp(front.position, back.position, ratio);
 	}
 }
