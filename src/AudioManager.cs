@@ -55,14 +55,14 @@ public class AudioManager : MonoBehaviour
         {
             if(audioSource != null)
 			{
-                AudioClip c = clip;
-                if(c == null)
+                AudioClip clipToPlay = clip;
+                if(clipToPlay == null)
 				{
-                    c = audioSource.clip;
+                    clipToPlay = audioSource.clip;
 				}
                 // PlayOneShot layers over anything already playing on this source instead of
                 // restarting it. With no clip passed, the source's own clip is used.
-                audioSource.PlayOneShot(c);
+                audioSource.PlayOneShot(clipToPlay);
 			}
         }
 
@@ -77,7 +77,7 @@ public class AudioManager : MonoBehaviour
     public static AudioManager AudioManagerInstance = null;
 
 
-    public AudioManager.AudioData[] audioDataTable;
+    public AudioData[] audioDataTable;
 
 
     [SerializeField] AudioSource MusicAudioSource;
@@ -111,10 +111,10 @@ public class AudioManager : MonoBehaviour
             int musicMute = PlayerPrefs.HasKey("MusicMuted") ? PlayerPrefs.GetInt("MusicMuted") : 0;
 
             SFXAudioSource.volume = sfxVol;
-            SFXAudioSource.mute = sfxMute == 1 ? true : false;
+            SFXAudioSource.mute = sfxMute == 1;
 
             MusicAudioSource.volume = musicVol;
-            MusicAudioSource.mute = musicMute == 1 ? true : false;
+            MusicAudioSource.mute = musicMute == 1;
 
 
 
@@ -125,7 +125,7 @@ public class AudioManager : MonoBehaviour
                 // This keeps the source playing while PauseAudio has paused the listener.
                 GameplayAudioSource.ignoreListenerPause = true;
                 GameplayAudioSource.volume = musicVol;
-                GameplayAudioSource.mute = musicMute == 1 ? true : false;
+                GameplayAudioSource.mute = musicMute == 1;
 
             }
 
@@ -140,10 +140,10 @@ public class AudioManager : MonoBehaviour
     void UpdatePlayerPrefs()
     {
         PlayerPrefs.SetFloat("SFXVolume", SFXAudioSource.volume);
-        PlayerPrefs.SetInt("SFXMuted", SFXAudioSource.mute == true ? 1 : 0);
+        PlayerPrefs.SetInt("SFXMuted", SFXAudioSource.mute ? 1 : 0);
 
         PlayerPrefs.SetFloat("MusicVolume", MusicAudioSource.volume);
-        PlayerPrefs.SetInt("MusicMuted", MusicAudioSource.mute == true ? 1 : 0);
+        PlayerPrefs.SetInt("MusicMuted", MusicAudioSource.mute ? 1 : 0);
 
         // This writes the preferences to disk now, so a choice survives even if the app is killed
         // later.
@@ -161,13 +161,13 @@ public class AudioManager : MonoBehaviour
     }
 
 
-    public AudioManager.SFX3D CreateSFX3D(string id, Transform transform)
+    public SFX3D CreateSFX3D(string id, Transform transform)
 	{
-        AudioManager.SFX3D sfx3d = null;
+        SFX3D sfx3d = null;
 
         // A missing table is treated as empty, so every lookup then returns null.
-        AudioManager.AudioData[] dataTable = audioDataTable != null ? audioDataTable : new AudioManager.AudioData[0];
-        foreach (AudioManager.AudioData data in dataTable)
+        AudioData[] dataTable = audioDataTable != null ? audioDataTable : new AudioData[0];
+        foreach (AudioData data in dataTable)
         {
             // Only the first entry with this id is used. Later duplicates are ignored, and an
             // unknown id returns null.
@@ -212,7 +212,7 @@ public class AudioManager : MonoBehaviour
                     // that already exist.
                     audioSource.mute = SFXAudioSource.mute;
 
-                    sfx3d = new AudioManager.SFX3D(audioSource);
+                    sfx3d = new SFX3D(audioSource);
 
                 }
                 break;
@@ -221,12 +221,12 @@ public class AudioManager : MonoBehaviour
         return sfx3d;
     }
 
-    public AudioManager.SFX3D Create3DGunSFT(string id, Transform transform)
+    public SFX3D Create3DGunSFT(string id, Transform transform)
     {
-        AudioManager.SFX3D sfx3d = null;
+        SFX3D sfx3d = null;
 
-        AudioManager.AudioData[] dataTable = audioDataTable != null ? audioDataTable : new AudioManager.AudioData[0];
-        foreach (AudioManager.AudioData data in dataTable)
+        AudioData[] dataTable = audioDataTable != null ? audioDataTable : new AudioData[0];
+        foreach (AudioData data in dataTable)
         {
             if (data.id == id)
             {
@@ -259,7 +259,7 @@ public class AudioManager : MonoBehaviour
 
                     audioSource.mute = SFXAudioSource.mute;
 
-                    sfx3d = new AudioManager.SFX3D(audioSource);
+                    sfx3d = new SFX3D(audioSource);
 
                 }
                 break;

@@ -24,39 +24,39 @@ public class AutoPilotManager
 	{
 		get
 		{
-			if (!AutoPilotManager._Initialized)
+			if (!_Initialized)
 			{
-				AutoPilotManager.Initialize();
+				Initialize();
 			}
-			if (AutoPilotManager._TemporaryEnabled.HasValue)
+			if (_TemporaryEnabled.HasValue)
 			{
-				return AutoPilotManager._TemporaryEnabled.Value;
+				return _TemporaryEnabled.Value;
 			}
-			return AutoPilotManager._Enabled;
+			return _Enabled;
 		}
 		set
 		{
-			if (AutoPilotManager._Enabled != value || !AutoPilotManager._Initialized)
+			if (_Enabled != value || !_Initialized)
 			{
 				// PlayerPrefs is written only when the value actually changes, or before the stored
 				// choice has been read.
-				PlayerPrefs.SetInt("AUTO_PILOT_ENABLED", (!value) ? 0 : 1);
+				PlayerPrefs.SetInt(AUTO_PILOT_ENABLED, value ? 1 : 0);
 			}
-			AutoPilotManager._Enabled = value;
+			_Enabled = value;
 		}
 	}
 
 	public static void Initialize()
 	{
-		if (PlayerPrefs.HasKey("AUTO_PILOT_ENABLED"))
+		if (PlayerPrefs.HasKey(AUTO_PILOT_ENABLED))
 		{
-			AutoPilotManager._Enabled = (PlayerPrefs.GetInt("AUTO_PILOT_ENABLED") == 1);
+			_Enabled = PlayerPrefs.GetInt(AUTO_PILOT_ENABLED) == 1;
 		}
 		else
 		{
-			AutoPilotManager.Enabled = AutoPilotManager._Enabled;
+			Enabled = _Enabled;
 		}
-		AutoPilotManager._Initialized = true;
+		_Initialized = true;
 	}
 
 	/// <summary>
@@ -64,10 +64,10 @@ public class AutoPilotManager
 	/// </summary>
 	public static void EnableTemporarily(bool bEnable)
 	{
-		AutoPilotManager._TemporaryEnabled = new bool?(bEnable);
-		if (AutoPilotManager.OnAutoPilotTemporarilyChanged != null)
+		_TemporaryEnabled = bEnable;
+		if (OnAutoPilotTemporarilyChanged != null)
 		{
-			AutoPilotManager.OnAutoPilotTemporarilyChanged(bEnable);
+			OnAutoPilotTemporarilyChanged(bEnable);
 		}
 	}
 
@@ -76,6 +76,6 @@ public class AutoPilotManager
 	/// </summary>
 	public static void StopTemporaryState()
 	{
-		AutoPilotManager._TemporaryEnabled = null;
+		_TemporaryEnabled = null;
 	}
 }
