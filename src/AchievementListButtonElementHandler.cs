@@ -40,21 +40,19 @@ public class AchievementListButtonElementHandler : MonoBehaviour {
             if (data.RewardType == "plane" && rewardIcon != null) {
                 rewardIcon.sprite = Resources.Load<Sprite>("Icons/PlaneIcon");
                 // Plane rewards always show an amount of 1 whatever the Rewards entry says.
-                rewardAmount.text = 1.ToString();
+                rewardAmount.text = "1";
             }
         }
 
 
         //Setup bar
-        progressbar.fillAmount = (float)currentProgress / (float)maxProgress;
+        progressbar.fillAmount = (float)currentProgress / maxProgress;
 
         //Setup icon
-        string description = string.Empty;
         // The path is a literal string, so the same asset is loaded for every achievement.
         LocalisationEntry iconEntry = Resources.Load<LocalisationEntry>("Localisation/achievment/data.Description_text");
         if(iconEntry != null) {
-            description = iconEntry.localisedString;
-            descriptionTF.text = description;
+            descriptionTF.text = iconEntry.localisedString;
         }
 
         // Falls back to a shared placeholder when no icon exists for data.ids.

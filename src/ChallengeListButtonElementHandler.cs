@@ -53,7 +53,7 @@ public class ChallengeListButtonElementHandler : MonoBehaviour {
 
 
         //Setup bar
-        progressbar.fillAmount = (float)currentProgress / (float)maxProgress;
+        progressbar.fillAmount = (float)currentProgress / maxProgress;
 
         //Setup icon
         Sprite sprite = Resources.Load<Sprite>("Icons/Achievements/" + data.iconID);

@@ -46,7 +46,7 @@ public class PlayerLevelHandler : MonoBehaviour {
     private float nextLevelFrac = 0f;
 
     // Public methods
-    public void Initialise(int awardedXP, bool bSucccess, Action transitionCallback) {
+    public void Initialise(int awardedXP, bool bSuccess, Action transitionCallback) {
 
         //Set Callback
         this.transitionCallback = transitionCallback;
@@ -59,7 +59,7 @@ public class PlayerLevelHandler : MonoBehaviour {
         bool bIsMaxLevel = GlobalAppData.GlobalAppDataInstance.PlayerIsMaxLevel();
 
         //Set header text
-        string headerText = bSucccess ? "missionWon" : "missionLost"; ;
+        string headerText = bSuccess ? "missionWon" : "missionLost";
         screenHeaderTF.Initialise(GlobalAppData.GlobalAppDataInstance.GetLocalisationEntry("ResultScreen", headerText).localisedString);
 
         //SFX
@@ -73,7 +73,7 @@ public class PlayerLevelHandler : MonoBehaviour {
             if(GlobalAppData.GlobalAppDataInstance.gameDataHandler.globalVariables.Boost_XP != 1f) {
                 // The bracketed part is the share added by the boost, e.g. 150 XP with Boost_XP
                 // 1.5 gives "+150XP (+50)"; the division is float, so it may show decimals.
-                XPRewardDisplayTF.text = "+" + (awardedXP).ToString() + "XP (+" + (awardedXP - (awardedXP / GlobalAppData.GlobalAppDataInstance.gameDataHandler.globalVariables.Boost_XP)) + ")" ;
+                XPRewardDisplayTF.text = "+" + awardedXP.ToString() + "XP (+" + (awardedXP - (awardedXP / GlobalAppData.GlobalAppDataInstance.gameDataHandler.globalVariables.Boost_XP)) + ")" ;
             }
         }
 

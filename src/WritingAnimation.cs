@@ -11,7 +11,7 @@ public class WritingAnimation : MonoBehaviour {
     private Text textElement;
     private float cachedTimeSinceStartup;
     private string targetText;
-    private int lettersShowen = 0;
+    private int lettersShown = 0;
 
 
     /// <summary>
@@ -20,7 +20,7 @@ public class WritingAnimation : MonoBehaviour {
     public void Initialise(string targetText) {
         this.targetText = targetText;
         currentText = string.Empty;
-        lettersShowen = 0;
+        lettersShown = 0;
 
         textElement.text = string.Empty;
         cachedTimeSinceStartup = Time.realtimeSinceStartup;
@@ -29,10 +29,10 @@ public class WritingAnimation : MonoBehaviour {
     private void Update() {
             if(currentText != null && !string.IsNullOrEmpty(targetText)) {
                 if (Time.realtimeSinceStartup - cachedTimeSinceStartup > timeBetweenLetters && currentText.Length < targetText.Length) {
-                    // lettersShowen indexes the target, and the Length check stops it before it
+                    // lettersShown indexes the target, and the Length check stops it before it
                     // passes the end; one letter appears per interval.
-                    currentText += targetText[lettersShowen];
-                    lettersShowen++;
+                    currentText += targetText[lettersShown];
+                    lettersShown++;
                     textElement.text = currentText;
                     cachedTimeSinceStartup = Time.realtimeSinceStartup;
                 }
