@@ -31,20 +31,20 @@ public class MultiplayerEventData : MultiplayerTierInfoData
 		}
 		
 		List<MultiplayRewardsData> rewardsList = new List<MultiplayRewardsData>();
-		string[] lcReward = rewards.Split('|');
+		string[] brackets = rewards.Split('|');
 		
 		// Ranks are 1-based; each bracket starts just after the previous EndRank, so entries must
 		// be in ascending rank order.
 		int currentIndex = 1;
-		for(int i = 0; i < lcReward.Length; ++i)
+		for(int i = 0; i < brackets.Length; ++i)
 		{
 			MultiplayRewardsData rewardsData = new MultiplayRewardsData();
-			string[] lcRewardBreakdown = lcReward[i].Split(':');
+			string[] bracketFields = brackets[i].Split(':');
 			rewardsData.StartRank = currentIndex;
 
-			rewardsData.EndRank = System.Convert.ToInt32(lcRewardBreakdown[0]);
-			rewardsData.RewardType = lcRewardBreakdown[1];
-			rewardsData.Amount = System.Convert.ToInt32(lcRewardBreakdown[2]);
+			rewardsData.EndRank = System.Convert.ToInt32(bracketFields[0]);
+			rewardsData.RewardType = bracketFields[1];
+			rewardsData.Amount = System.Convert.ToInt32(bracketFields[2]);
 			rewardsList.Add(rewardsData);
 
 			// Example: "3:SC:100|10:SC:50" gives ranks 1-3 then 4-10.

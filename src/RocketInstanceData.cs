@@ -82,10 +82,9 @@ public class RocketInstanceData : BaseData
 			}
 		}
 		float archetypeCounterChance = GlobalAppData.GlobalAppDataInstance.gameDataHandler.RocketArchetypes[this.archetypeID].upgCounter;
-		float levelMul;
-			// The upgrade level is rounded to an index into the increase table, so it must stay
-			// within the table length.
-			levelMul = data.increase[Mathf.RoundToInt(upgCounter)];
+		// The upgrade level is rounded to an index into the increase table, so it must stay
+		// within the table length.
+		float levelMul = data.increase[Mathf.RoundToInt(upgCounter)];
 		float boostMul = 0.0f;
 		if (planeInstance != null) {
 			boostMul = planeInstance.GetBoostBySkin("missileCounterBoost");
@@ -99,15 +98,15 @@ public class RocketInstanceData : BaseData
 			return total + boost;
 
 		float buffValue = 0.0f;
-		SessionBuffData data2 = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
-		if (data2 != null) {
+		SessionBuffData sessionBuff = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
+		if (sessionBuff != null) {
 			// Buff stats are a colon-separated list; only an exact name match applies the buff.
-			string[] stats = data2.stats.Split (':');
+			string[] stats = sessionBuff.stats.Split (':');
 			foreach (string stat in stats) {
 				if (string.Compare (stat, "upgCounter") == 0) {
 					// The buff is a fraction of the pre-boost total, so the buff and the skin
 					// boost add together rather than compounding.
-					buffValue = total * data2.amount;
+					buffValue = total * sessionBuff.amount;
 					break;
 				}
 			}
@@ -125,8 +124,7 @@ public class RocketInstanceData : BaseData
 			}
 		}
 		float archetypeDamage = GlobalAppData.GlobalAppDataInstance.gameDataHandler.RocketArchetypes[this.archetypeID].upgDamage;
-		float levelMul;
-			levelMul = data.increase[Mathf.RoundToInt(upgDamage)];
+		float levelMul = data.increase[Mathf.RoundToInt(upgDamage)];
 		
 		float boostMul = 0.0f;
 		if (planeInstance != null) {
@@ -139,12 +137,12 @@ public class RocketInstanceData : BaseData
 			return total + boost;
 		
 		float buffValue = 0.0f;
-		SessionBuffData data2 = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
-		if (data2 != null) {
-			string[] stats = data2.stats.Split (':');
+		SessionBuffData sessionBuff = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
+		if (sessionBuff != null) {
+			string[] stats = sessionBuff.stats.Split (':');
 			foreach (string stat in stats) {
 				if (string.Compare (stat, "upgDamage") == 0) {
-					buffValue = total * data2.amount;
+					buffValue = total * sessionBuff.amount;
 					break;
 				}
 			}
@@ -164,8 +162,7 @@ public class RocketInstanceData : BaseData
 			}
 		}
 		float archetypeLockon = GlobalAppData.GlobalAppDataInstance.gameDataHandler.RocketArchetypes[this.archetypeID].upgLockon;
-		float levelMul;
-			levelMul = data.increase[Mathf.RoundToInt(upgLockOn)];
+		float levelMul = data.increase[Mathf.RoundToInt(upgLockOn)];
 		
 		float boostMul = 0.0f;
 		if (planeInstance != null) {
@@ -178,12 +175,12 @@ public class RocketInstanceData : BaseData
 			return total + boost;
 		
 		float buffValue = 0.0f;
-		SessionBuffData data2 = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
-		if (data2 != null) {
-			string[] stats = data2.stats.Split (':');
+		SessionBuffData sessionBuff = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
+		if (sessionBuff != null) {
+			string[] stats = sessionBuff.stats.Split (':');
 			foreach (string stat in stats) {
 				if (string.Compare (stat, "upgLockOn") == 0) {
-					buffValue = total * data2.amount;
+					buffValue = total * sessionBuff.amount;
 					break;
 				}
 			}
@@ -200,9 +197,7 @@ public class RocketInstanceData : BaseData
 			}
 		}
 		float archetypeCooldown = GlobalAppData.GlobalAppDataInstance.gameDataHandler.RocketArchetypes[this.archetypeID].upgCooldown;
-		float levelMul;
-
-			levelMul = data.increase[Mathf.RoundToInt(upgCooldown)];
+		float levelMul = data.increase[Mathf.RoundToInt(upgCooldown)];
 		
 		float boostMul = 0.0f;
 		if (planeInstance != null) {
@@ -215,12 +210,12 @@ public class RocketInstanceData : BaseData
 			return total + boost;
 		
 		float buffValue = 0.0f;
-		SessionBuffData data2 = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
-		if (data2 != null) {
-			string[] stats = data2.stats.Split (':');
+		SessionBuffData sessionBuff = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
+		if (sessionBuff != null) {
+			string[] stats = sessionBuff.stats.Split (':');
 			foreach (string stat in stats) {
 				if (string.Compare (stat, "upgCooldown") == 0) {
-					buffValue = total * data2.amount;
+					buffValue = total * sessionBuff.amount;
 					break;
 				}
 			}
@@ -237,9 +232,7 @@ public class RocketInstanceData : BaseData
 			}
 		}
 		float archetypeAbility = GlobalAppData.GlobalAppDataInstance.gameDataHandler.RocketArchetypes[this.archetypeID].upgAbility;
-		float levelMul;
-		
-			levelMul = data.increase[Mathf.RoundToInt (upgAbility)];
+		float levelMul = data.increase[Mathf.RoundToInt (upgAbility)];
 		float boostMul = 0.0f;
 		if (planeInstance != null) {
 			boostMul = planeInstance.GetBoostBySkin("missileAbilityBoost");
@@ -251,12 +244,12 @@ public class RocketInstanceData : BaseData
 			return total + boost;
 		
 		float buffValue = 0.0f;
-		SessionBuffData data2 = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
-		if (data2 != null) {
-			string[] stats = data2.stats.Split (':');
+		SessionBuffData sessionBuff = GlobalAppData.GlobalAppDataInstance.activeSessionBuff;
+		if (sessionBuff != null) {
+			string[] stats = sessionBuff.stats.Split (':');
 			foreach (string stat in stats) {
 				if (string.Compare (stat, "upgAbility") == 0) {
-					buffValue = total * data2.amount;
+					buffValue = total * sessionBuff.amount;
 					break;
 				}
 			}
@@ -270,13 +263,13 @@ public class RocketInstanceData : BaseData
 	public int Power(PlaneInstanceData planeInstance, bool bUseSessionBuffs = false) {
 		// Range at or below 100 makes the square root NaN. Since TotalRange clamps range to at
 		// least 1, archetype range must be above 100 to get a usable result.
-		float sum = Mathf.Sqrt(this.TotalRange() - 100f) * this.TotalCounter(planeInstance, bUseSessionBuffs) * this.TotalDamage(planeInstance, bUseSessionBuffs) * this.TotalLockon(planeInstance, bUseSessionBuffs) * this.TotalCooldown(planeInstance, bUseSessionBuffs) * this.TotalAbility(planeInstance, bUseSessionBuffs) / 400000;
+		float power = Mathf.Sqrt(this.TotalRange() - 100f) * this.TotalCounter(planeInstance, bUseSessionBuffs) * this.TotalDamage(planeInstance, bUseSessionBuffs) * this.TotalLockon(planeInstance, bUseSessionBuffs) * this.TotalCooldown(planeInstance, bUseSessionBuffs) * this.TotalAbility(planeInstance, bUseSessionBuffs) / 400000;
 		
 		// Example: range 200 gives 10; with the five stats at 20 each, 10 times 3,200,000 over
 		// 400000 is 80, and the root rounds to 9.
-		sum = Mathf.Sqrt(sum);
+		power = Mathf.Sqrt(power);
 			
-		return Mathf.RoundToInt(sum);
+		return Mathf.RoundToInt(power);
 	}
 	
 	
